@@ -8,7 +8,7 @@ using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Audio;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.UI;
-using LifeOfPixel.Support;
+using static LifeOfPixel.Support;
 
 namespace LifeOfPixel
 {

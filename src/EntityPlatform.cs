@@ -128,7 +128,7 @@ namespace LifeOfPixel
 				{
 					//work out the position of the entity inside this one
 					Vector2 entityPosInside = entity.GetBasePosition();
-					entityPosInside.Y += entity.IsAntiGravity() ? EntityAttachRange : -EntityAttachRange;
+					entityPosInside.Y += entity.IsAntiGravity() ? PhysicsGameEntity.EntityAttachRange : -PhysicsGameEntity.EntityAttachRange;
 					
 					//E/attackrange                            _
 					//E   entityX is > platformX-scaleToChar  (o_ 

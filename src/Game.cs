@@ -713,6 +713,29 @@ namespace LifeOfPixel
 				}
 			}
 		}
+
+		/// <summary>
+		/// The sprite form of RotateSprite: turns the sprite's quad the same way.
+		/// </summary>
+		public static void RotateSprite(uint32 gid, ref SpriteTile sprite)
+		{
+			TRS quad = sprite.Quad;
+			RotateSprite(gid, ref quad);
+			sprite.Quad = quad;
+		}
+
+		/// <summary>
+		/// Turns the sprite's quad by angle (radians, as GetRotation gives) about the quad's
+		/// centre; EntitySpikes passes the angle from GetRotation.
+		/// </summary>
+		public static void RotateSprite(float angle, ref SpriteTile sprite)
+		{
+			TRS quad = sprite.Quad;
+			Vector2 center = quad.Center;
+			quad.Rotate(angle);
+			quad.T -= quad.Center - center;
+			sprite.Quad = quad;
+		}
 	}
 
 	public class TileSet

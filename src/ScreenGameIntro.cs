@@ -6,7 +6,7 @@ using Sce.PlayStation.HighLevel.UI;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using LifeOfPixel.Support;
+using static LifeOfPixel.Support;
 
 namespace LifeOfPixel
 {

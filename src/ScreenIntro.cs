@@ -10,7 +10,7 @@ using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.UI;
 using System.IO;
 using System.Xml.Linq;
-using LifeOfPixel.Support;
+using static LifeOfPixel.Support;
 using LifeOfPixel;
 
 namespace LifeOfPixel

@@ -6,7 +6,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Environment;
-using Support;
+using static LifeOfPixel.Support;
 
 namespace LifeOfPixel
 {
