@@ -93,9 +93,9 @@ namespace Sce.PlayStation.Core.Environment
 				string line = terminal ? NextTypedLine() : Input.ReadLine();
 				if (line == null)
 				{
+					OnInputEnd();
 					sLine = "";
 					sFramesLeft = 1;
-					OnInputEnd();
 					break;
 				}
 				sLine = ReadRepeat(line, out sFramesLeft);
