@@ -31,6 +31,11 @@ namespace LifeOfPixel.Tests
 		/// </summary>
 		public static void Start(bool keepSave = false)
 		{
+			// The game of an earlier start leaves the running scene, so its nodes stop ticking.
+			if (mGame != null)
+			{
+				Director.Instance.RunWithScene(new Scene(), true);
+			}
 			if (!keepSave)
 			{
 				File.Delete(SaveManager.SAVE_FILE_NAME);
