@@ -85,6 +85,7 @@ namespace LifeOfPixel
 			// Background is added before the title so the title draws over it.
 			AddChild(TitleBackground);
 			AddChild(TitleSprite);
+			AddChild(SparkleSprite);
 			
 			
 			// The text labels are built in Enter, not here, so TextNode stays empty until the
@@ -174,6 +175,7 @@ namespace LifeOfPixel
 			Game.UI.AddChild(this);
 			
 			AddChild(TextNode);
+			SparkleSprite.RunAction(SparkleSequence);
 			
 			// PlayNoClobber is used so that a track already playing is not restarted when the
 			// title is re-entered.
