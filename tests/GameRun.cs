@@ -125,15 +125,17 @@ namespace LifeOfPixel.Tests
 
 		/// <summary>
 		/// From the main menu into level index (LEVEL_FLOW), through the menus and the level's
-		/// intro (the machine's intro, then the level's title, each passed with a button).
+		/// intro (the machine's intro where it shows, then the level's title, each passed with a button).
 		/// </summary>
 		public static void ToLevel(int level)
 		{
 			ScreenMainMenu menu = Game.UI.mMainMenu;
 			Tap(ProgressionManager.Instance.mIsNewGame ? menu.mButton1Bounds : menu.mButton2Bounds);
 			Tap(Game.UI.mMachines.mButtonBounds[level / 8]);
+			// The machine's intro comes first when the level's folder is not the last one played.
+			bool machineIntro = Game.UI.mIntro.mLastLevelPath != Constants.LEVEL_FLOW[level].Split('/')[0];
 			Tap(Game.UI.mLevels.mButtonBounds[level % 8]);
-			Frames("x5\nCross\nx40\nCross\nx40\n");
+			Frames(machineIntro ? "x5\nCross\nx40\nCross\nx40\n" : "x5\nCross\nx40\n");
 		}
 	}
 }
