@@ -89,7 +89,7 @@ namespace LifeOfPixel.Stubs
 					new Thread(() => Serve(client)) { IsBackground = true }.Start();
 				}
 			}
-			catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { }
+			catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException) { }
 		}
 
 		void Serve(Socket client)
