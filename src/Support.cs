@@ -215,7 +215,6 @@ namespace LifeOfPixel
 			}
 
 			private List<Particle> mParticles = new List<Particle>();
-			private TextureInfo mTextureInfo;
 
 			/// <summary>
 			/// The texture is read from /Application/assets/; it is kept for the whole game, so it
@@ -224,7 +223,6 @@ namespace LifeOfPixel
 			public ParticleEffectsManager(string textureName)
 				: base(Menu_TextureLibrary.TextureInfoFromFile(PARTICLE_PATH + textureName, 1, 1))
 			{
-				mTextureInfo = Menu_TextureLibrary.TextureInfoFromFile(PARTICLE_PATH + textureName, 1, 1);
 				Scheduler.Instance.Schedule(this, UpdateParticles, 0, false);
 			}
 
@@ -248,8 +246,8 @@ namespace LifeOfPixel
 					float angle = Game.Instance.Random.NextSignedFloat() * PARTICLE_SPREAD;
 					float speed = power * (0.5f + 0.5f * Game.Instance.Random.NextFloat());
 
-					SpriteTile sprite = new SpriteTile(mTextureInfo);
-					Vector2 size = mTextureInfo.TileSizeInPixelsf;
+					SpriteTile sprite = new SpriteTile(TextureInfo);
+					Vector2 size = TextureInfo.TileSizeInPixelsf;
 					// Centred on its position.
 					sprite.Quad = new TRS(new Bounds2(size * -0.5f, size * 0.5f));
 					sprite.Position = position;
@@ -408,7 +406,6 @@ namespace LifeOfPixel
 			private class Entry
 			{
 				public SpriteList mList;
-				public TextureInfo mTextureInfo;
 				public int mCount;
 			}
 
@@ -426,7 +423,7 @@ namespace LifeOfPixel
 				if (!mEntries.TryGetValue(file, out entry))
 				{
 					TextureInfo info = Game_TextureLibrary.TextureInfoFromFile(file, frames, 1);
-					entry = new Entry() { mList = new SpriteList(info), mTextureInfo = info, mCount = 0 };
+					entry = new Entry() { mList = new SpriteList(info), mCount = 0 };
 					mEntries.Add(file, entry);
 
 					SpriteListEntity holder = new SpriteListEntity();
@@ -434,7 +431,7 @@ namespace LifeOfPixel
 					addQueue.Add(holder);
 				}
 
-				SpriteTile sprite = CreateSprite(entry.mTextureInfo);
+				SpriteTile sprite = CreateSprite(entry.mList.TextureInfo);
 				TextureLibrary.SizeToTile(sprite);
 				sprite.Position = position;
 				entry.mList.AddChild(sprite);
