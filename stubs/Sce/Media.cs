@@ -197,8 +197,6 @@ namespace Sce.PlayStation.Core.Audio
 	public class SoundPlayer : IDisposable
 	{
 		public SoundStatus Status { get; private set; }
-		public float Volume = 1.0f;
-		public bool Loop;
 
 		public void Play() { Status = SoundStatus.Playing; }
 		public void Stop() { Status = SoundStatus.Stopped; }
@@ -228,7 +226,6 @@ namespace Sce.PlayStation.Core.Audio
 	public class BgmPlayer : IDisposable
 	{
 		public BgmStatus Status { get; private set; }
-		public float Volume = 1.0f;
 		public bool Loop;
 
 		public void Play() { Status = BgmStatus.Playing; }
