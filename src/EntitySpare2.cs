@@ -63,6 +63,14 @@ namespace LifeOfPixel
 			IdleAnimation = new Support.AnimationAction(Sprite, 0, numFrames, animSpeed, false);
 			
 			CollisionBounds = GameEntity.GetCollisionBounds(Sprite);
+			CollisionDatas.Add(new PhysicsCollider.CollisionEntry() {
+			                    type = PhysicsCollider.CollisionEntityType.Enemy,
+			                    owner = this,
+			                    collider = Sprite,
+			                    center = () => { return GameEntity.GetCollisionCenter(Sprite); },
+			                    radius = () => { return CollisionBounds.Center.X; },
+			                    bounds = CollisionBounds
+			});
 			GroundFriction = new Vector2(0.5f);
 			
 			Health = 5.0f;

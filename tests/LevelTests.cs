@@ -148,6 +148,14 @@ namespace LifeOfPixel.Tests
 			Assert.Contains(GameRun.Screens.Skip(before), s => s.Contains("shot.png"));
 			Assert.Equal(Spawn("Ladder").X, Player.Position.X, 1f);
 			RestartAfterDeath();
+
+			// Spare1 in its pen: over the wall by the ladder, its touch kills.
+			Play(17);
+			Hold("Left Up", p => p.mLadder != null, 300);
+			Hold("Up", p => p.Position.Y > 400, 300);
+			Hold("Left", p => p.Position.X < 260, 120);
+			Hold("", p => p.InDeathSequence, 900);
+			RestartAfterDeath();
 		}
 
 		[Fact]
