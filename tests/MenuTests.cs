@@ -272,12 +272,16 @@ namespace LifeOfPixel.Tests
 		public void LevelComplete_AfterLastLevel_OpensCredits()
 		{
 			GameRun.Start();
-			Complete(0, 70, 1f, l => true);
+			// Every special taken: the Master System levels hold none, so the counter never
+			// passes 64/64 and the last pass completes the game.
+			Complete(0, 70, 1f, l => l < 64);
 			Assert.True(Progress.GetLevelUnlocked(71));
 			GameRun.ToMainMenu();
 			GameRun.ToLevel(71);
 			Assert.Equal(71, Game.mCurrentLevel);
 			PlayThrough();
+			Assert.Equal(-1, FirstShown("65/64"));
+			Assert.True(Shown("100%"), GameRun.Screen);
 			Press();
 			Assert.Same(Ui.mCredits, Ui.mCurrentScreen);
 			Assert.True(Shown("Credits.png"));
