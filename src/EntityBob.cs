@@ -140,7 +140,7 @@ namespace LifeOfPixel
 				return;
 			
 			// Determine if has been seen by the player
-			if(Game.Instance.Player.CanBeSeenFrom(Position))
+			if(Game.Instance.Player != null && Game.Instance.Player.CanBeSeenFrom(Position))
 			{
 				// Once set it stays true, so the bob keeps following even after losing sight.
 				HasSeenPlayer = true;

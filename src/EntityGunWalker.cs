@@ -174,7 +174,7 @@ namespace LifeOfPixel
             else if(MoveTime < 0.0f)
             {
                 // Has been seen by the player?
-                if(mShotCount > 0 && (HasSeenPlayer || Game.Instance.Player.CanBeSeenFrom(Position)))
+                if(mShotCount > 0 && (HasSeenPlayer || (Game.Instance.Player != null && Game.Instance.Player.CanBeSeenFrom(Position))))
                 {
                     // Once seen, it keeps firing later bursts even without line of sight.
                     HasSeenPlayer = true;

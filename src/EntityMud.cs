@@ -145,7 +145,7 @@ namespace LifeOfPixel
 				return;
 			
 			// Determine if has been seen by the player
-			if(HasSeenPlayer || Game.Instance.Player.CanBeSeenFrom(Position))
+			if(HasSeenPlayer || (Game.Instance.Player != null && Game.Instance.Player.CanBeSeenFrom(Position)))
 			{
 				// HasSeenPlayer starts true here, so it patrols without needing a sighting.
 				HasSeenPlayer = true;

@@ -354,9 +354,9 @@ namespace LifeOfPixel
 						if (mNumJumps > 0)
 						{
 							if (IsAntiGravity())
-								Velocity.Y = (Velocity.Y < 0) ? 0 : Velocity.Y;
-							else
 								Velocity.Y = (Velocity.Y > 0) ? 0 : Velocity.Y;
+							else
+								Velocity.Y = (Velocity.Y < 0) ? 0 : Velocity.Y;
 						}
 						
 						++mNumJumps;
@@ -590,9 +590,9 @@ namespace LifeOfPixel
 		
 		public void EmitJumpLandParticles(int count, float power)
 		{
-			// Particles start one unit below the body's centre, shifted down by half the collision
-			// height, which is roughly at the feet.
-			Vector2 point = GetCollisionCenter(BodySprite) + Vector2.UnitY - CollisionBounds.Center.Y;
+			// Particles start below the body's centre by half the collision height, which is
+			// roughly at the feet.
+			Vector2 point = GetCollisionCenter(BodySprite) - Vector2.UnitY * CollisionBounds.Center.Y;
 			Vector4 debisColor = new Vector4(1, 1, 1, 1.0f);
 			Game.Instance.ParticleEffects.AddParticlesBurst(count, point, Vector2.UnitY, debisColor, power, 0.75f);
 		}

@@ -165,7 +165,7 @@ namespace LifeOfPixel
 			{
 				EntityPlayer player = Game.Instance.Player;
 				// Dead players are skipped so the kill is not repeated.
-				if (player.Health > 0)
+				if (player != null && player.Health > 0)
 				{
 					Bounds2 bounds = CollisionBounds + Position;
 					Bounds2 player_bounds = player.CollisionBounds;

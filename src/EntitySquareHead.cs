@@ -88,9 +88,8 @@ namespace LifeOfPixel
 				return;
 			}
 
-			// Player is dereferenced here without a check; once seen, HasSeenPlayer stays true for
-			// good.
-			if (Game.Instance.Player.CanBeSeenFrom(Position))
+			// Once seen, HasSeenPlayer stays true for good.
+			if (Game.Instance.Player != null && Game.Instance.Player.CanBeSeenFrom(Position))
 			{
 				HasSeenPlayer = true;
 			}

@@ -97,7 +97,7 @@ namespace LifeOfPixel
 		public void Jump ()
 		{
 			// Once seen, the player is tracked forever even without line of sight.
-			if (HasSeenPlayer || Game.Instance.Player.CanBeSeenFrom(Position))
+			if (HasSeenPlayer || (Game.Instance.Player != null && Game.Instance.Player.CanBeSeenFrom(Position)))
 			{
 				HasSeenPlayer = true;
 				Vector2 player_pos = Position;

@@ -170,7 +170,18 @@ public class ILXPAD_Net : ILXPAD
 		// Sends a one-byte request and blocks until the reply fills the buffer.
 		obuf[0] = (byte)'i';
 		socket.Send(obuf);
-		socket.Receive(ibuf);
+		// A reply may come in parts; zero bytes means the server closed the connection.
+		int got = 0;
+		while (got < ibuf.Length)
+		{
+			int part = socket.Receive(ibuf, got, ibuf.Length - got, SocketFlags.None);
+			if (part == 0)
+			{
+				stop();
+				return;
+			}
+			got += part;
+		}
 		// Reply layout: int32 total size (24), four floats for the sticks, then a uint32 of button
 		// bits.
 		int len = BitConverter.ToInt32(ibuf, 0);
@@ -209,6 +220,7 @@ public class ILXPAD_Net : ILXPAD
 		{
 			Console.WriteLine("Unable to connect to Gamepad server.");
 			Console.WriteLine(e.ToString());
+			remoteSocket.Dispose();
 			// With no socket, update returns early and all input stays at its last values.
 			socket = null;
 		}
@@ -220,11 +232,21 @@ public class ILXPAD_Net : ILXPAD
 			return;
 		// Tells the server the session is ending before the socket is shut down.
 		obuf[0] = (byte)'s';
-		socket.Send(obuf);
-		socket.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+		try
+		{
+			socket.Send(obuf);
+			socket.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+		}
+		catch (SocketException)
+		{
+			// The server has already dropped the connection.
+		}
 		socket.Close();
 		socket.Dispose();
 		socket = null;
+		// A press seen before the stop is not reported as new again.
+		New.decodeNet(0);
+		Repeat.decodeNet(0);
 	}
 }
 }

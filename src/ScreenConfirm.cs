@@ -253,6 +253,13 @@ namespace LifeOfPixel
 			
 			TextNode.RemoveChild(mYesText,true);
 			TextNode.RemoveChild(mNoText,true);
+			
+			Support.ReleaseLabelFont(mAreYouSureLabel);
+			Support.ReleaseLabelFont(mAllProgressWillBeLostLabel);
+			Support.ReleaseLabelFont(mYesText);
+			Support.ReleaseLabelFont(mYesShadowText);
+			Support.ReleaseLabelFont(mNoText);
+			Support.ReleaseLabelFont(mNoShadowText);
 		}
 	}
 }

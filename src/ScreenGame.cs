@@ -223,6 +223,9 @@ namespace LifeOfPixel
             TextNode.RemoveChild(mLevelNameLabel, true);
             TextNode.RemoveChild(mNumDoorCollsLabel, true);
             TextNode.RemoveChild(mNumSpecCollsLabel, true);
+            Support.ReleaseLabelFont(mLevelNameLabel);
+            Support.ReleaseLabelFont(mNumDoorCollsLabel);
+            Support.ReleaseLabelFont(mNumSpecCollsLabel);
             RemoveChild(TextNode, true);
             Game.UI.RemoveChild(this, true);
         }

@@ -84,6 +84,8 @@ namespace LifeOfPixel
 
             TextNode.RemoveChild( mTouchScreenToStartShadowText, true );
             TextNode.RemoveChild( mTouchScreenToStartText, true );
+            ReleaseLabelFont( mTouchScreenToStartShadowText );
+            ReleaseLabelFont( mTouchScreenToStartText );
             
             mTouchScreenToStartText = new Label();
             mTouchScreenToStartText.Text = String.Format( text );
@@ -185,6 +187,11 @@ namespace LifeOfPixel
                 foreach( Label label in mTextLabel )
                 {
                     TextNode.RemoveChild( label, true );
+                    // Intro lines share the static FontMap; level title lines own theirs.
+                    if( label.FontMap != FontMap )
+                    {
+                        ReleaseLabelFont( label );
+                    }
                 }
                 mTextLabel.Clear();
             }

@@ -150,9 +150,7 @@ namespace LifeOfPixel
 
             //but lets keep animating the UI
             Scheduler.Instance.Schedule(Game.Instance.Scene, Game.Instance.TickTitle, 0, false);
-            // Progress is saved only when a following level exists in the flow.
-            if (Game.mCurrentLevel + 1 < Constants.LEVEL_FLOW.Length)
-                SaveManager.Instance.Save(ref ProgressionManager.Instance.mLevel);
+            SaveManager.Instance.Save(ref ProgressionManager.Instance.mLevel);
         }
         public override void Update(float dt)
         {
@@ -196,6 +194,11 @@ namespace LifeOfPixel
             TextNode.RemoveChild(mPercentCompleteLabel, true);
             TextNode.RemoveChild(mLevelTimerLabel, true);
             TextNode.RemoveChild(mCompletedLabel, true);
+            Support.ReleaseLabelFont(mLevelCompleteLabel);
+            Support.ReleaseLabelFont(mLifeOfPixelLabel);
+            Support.ReleaseLabelFont(mPercentCompleteLabel);
+            Support.ReleaseLabelFont(mLevelTimerLabel);
+            Support.ReleaseLabelFont(mCompletedLabel);
         }
 	}
 }

@@ -179,6 +179,8 @@ namespace LifeOfPixel
         {
             TextNode.RemoveChild(mLevelInfoShadowText, true);
             TextNode.RemoveChild(mLevelInfoText, true);
+            Support.ReleaseLabelFont(mLevelInfoShadowText);
+            Support.ReleaseLabelFont(mLevelInfoText);
             
             mLevelInfoText = new Label();
             mLevelInfoText.Text = string.Format(levelInfoText);

@@ -244,6 +244,8 @@ namespace LifeOfPixel
             // calls do not stack text.
             TextNode.RemoveChild(mMachineInfoShadowText, true);
             TextNode.RemoveChild(mMachineInfoText, true);
+            ReleaseLabelFont(mMachineInfoShadowText);
+            ReleaseLabelFont(mMachineInfoText);
             mMachineInfoText = new Label();
             mMachineInfoText.Text = string.Format(machineInfoText); 
             mMachineInfoText.Position = Constants.SCENE_VIEWPORT * 0.5f; 
@@ -484,6 +486,9 @@ namespace LifeOfPixel
             TextNode.RemoveChild(mPercentCompleteLabel, true);
             TextNode.RemoveChild(mCompletedLabel, true);
             TextNode.RemoveChild(mNumSpecCollsLabel, true);
+            ReleaseLabelFont(mPercentCompleteLabel);
+            ReleaseLabelFont(mCompletedLabel);
+            ReleaseLabelFont(mNumSpecCollsLabel);
             
             RemoveChild(MenuBackground, true);
             RemoveChild(SelectBar, true);

@@ -136,7 +136,8 @@ namespace LifeOfPixel
             {
                 for (j = 0; j < m_Buttons.GetLength(1); j++)
                 {
-                    this.AddChild(m_Buttons[i, j].m_Button);
+                    if (m_Buttons[i, j].m_Button.Parent == null)
+                        this.AddChild(m_Buttons[i, j].m_Button);
                 }
             }
         }

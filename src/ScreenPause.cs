@@ -235,6 +235,11 @@ namespace LifeOfPixel
 			TextNode.RemoveChild(mContinueGameText, true);
 			TextNode.RemoveChild(mQuitShadowText, true);
 			TextNode.RemoveChild(mQuitText, true);
+			
+			Support.ReleaseLabelFont(mContinueGameShadowText);
+			Support.ReleaseLabelFont(mContinueGameText);
+			Support.ReleaseLabelFont(mQuitShadowText);
+			Support.ReleaseLabelFont(mQuitText);
 		}
 		
 		public void DoPause()

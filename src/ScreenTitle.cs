@@ -223,6 +223,11 @@ namespace LifeOfPixel
 			
 			TextNode.RemoveChild(mSecondaryText, true);
 			TextNode.RemoveChild(mSecondaryTextShadow, true);
+			
+			Support.ReleaseLabelFont(mMainText);
+			Support.ReleaseLabelFont(mMainTextShadow);
+			Support.ReleaseLabelFont(mSecondaryText);
+			Support.ReleaseLabelFont(mSecondaryTextShadow);
 		}
 		
 	}

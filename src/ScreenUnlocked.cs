@@ -127,6 +127,8 @@ namespace LifeOfPixel
             this.RemoveChild(this.MachineSprite, true);
             this.TextNode.RemoveChild(this.mUnlockedLabel, true);
             this.TextNode.RemoveChild(this.mUnlockedLabelShadow, true);
+            Support.ReleaseLabelFont(this.mUnlockedLabel);
+            Support.ReleaseLabelFont(this.mUnlockedLabelShadow);
         }
     }
 }

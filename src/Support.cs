@@ -56,6 +56,19 @@ namespace LifeOfPixel
 			return map;
 		}
 
+		/// <summary>
+		/// Frees a label's font map and the font it was built from, for a label that owns both; a
+		/// label not built yet (null) is skipped.
+		/// </summary>
+		public static void ReleaseLabelFont(Label label)
+		{
+			if (label != null)
+			{
+				label.FontMap.Dispose();
+				label.FontMap.Font.Dispose();
+			}
+		}
+
 //----------------------------------------------Textures-------------------------------------------
 
 		public class TextureLibrary

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.HighLevel.GameEngine2D;
@@ -308,17 +309,17 @@ namespace LifeOfPixel
 							{
 								if(String.Compare(prop.Attribute("name").Value, "MoveX", true) == 0)
 								{
-									moveX = float.Parse(prop.Attribute("value").Value);
+									moveX = float.Parse(prop.Attribute("value").Value, CultureInfo.InvariantCulture);
 								}
 								
 								if(String.Compare(prop.Attribute("name").Value, "MoveY", true) == 0)
 								{
-									moveY = float.Parse(prop.Attribute("value").Value);
+									moveY = float.Parse(prop.Attribute("value").Value, CultureInfo.InvariantCulture);
 								}
 								
 								if(String.Compare(prop.Attribute("name").Value, "MoveSpeed", true) == 0)
 								{
-									moveSpeed = float.Parse(prop.Attribute("value").Value);
+									moveSpeed = float.Parse(prop.Attribute("value").Value, CultureInfo.InvariantCulture);
 								}
 								
 								if(String.Compare(prop.Attribute("name").Value, "Destruct", true) == 0)
@@ -335,7 +336,7 @@ namespace LifeOfPixel
 
 								if(String.Compare(prop.Attribute("name").Value, "AnimSpeed", true) == 0)
 								{
-									animSpeed = float.Parse(prop.Attribute("value").Value);
+									animSpeed = float.Parse(prop.Attribute("value").Value, CultureInfo.InvariantCulture);
 								}
 								
 								if(String.Compare(prop.Attribute("name").Value, "Frames", true) == 0)
@@ -345,12 +346,12 @@ namespace LifeOfPixel
 								
 								if(String.Compare(prop.Attribute("name").Value, "SlideSpeed", true) == 0)
 								{
-									slideSpeed = float.Parse(prop.Attribute("value").Value);
+									slideSpeed = float.Parse(prop.Attribute("value").Value, CultureInfo.InvariantCulture);
 								}
 								
 								if(String.Compare(prop.Attribute("name").Value, "Gravity", true) == 0)
 								{
-									gravity = float.Parse(prop.Attribute("value").Value);
+									gravity = float.Parse(prop.Attribute("value").Value, CultureInfo.InvariantCulture);
 								}
 								
 							}
@@ -380,7 +381,7 @@ namespace LifeOfPixel
 						{
 							if(String.Compare(prop.Attribute("name").Value, "ParallaxSpeed", true) == 0)
 							{
-								parallaxSpeed = float.Parse(prop.Attribute("value").Value);
+								parallaxSpeed = float.Parse(prop.Attribute("value").Value, CultureInfo.InvariantCulture);
 							}
 							
 							if(String.Compare(prop.Attribute("name").Value, "ParallaxOrigin", true) == 0)
@@ -390,8 +391,8 @@ namespace LifeOfPixel
 								string[] coords = prop.Attribute("value").Value.Split(",".ToCharArray());
 								if(coords.Length == 2)
 								{
-									parallaxOrigin.X = float.Parse(coords[0]);
-									parallaxOrigin.Y = float.Parse(coords[1]);
+									parallaxOrigin.X = float.Parse(coords[0], CultureInfo.InvariantCulture);
+									parallaxOrigin.Y = float.Parse(coords[1], CultureInfo.InvariantCulture);
 								}
 							}
 							

@@ -29,7 +29,8 @@ namespace LifeOfPixel
 		public ScreenBase mCurrentScreen;
 		
 		/// <summary>
-		/// The static font is built at type load and built again by the constructor.
+		/// The static font is built at type load and built again by the constructor, which disposes
+		/// the one it replaces.
 		/// </summary>
 		public static Font m_FontR32 = 
 			new Font("/Application/assets/fonts/hoog0553.ttf",32, FontStyle.Regular);
@@ -60,6 +61,7 @@ namespace LifeOfPixel
 		
 		public UI ()
 		{
+			m_FontR32.Dispose();
 			m_FontR32 = 
 				new Font("/Application/assets/fonts/hoog0553.ttf",32, FontStyle.Regular);
 			

@@ -375,9 +375,8 @@ namespace LifeOfPixel
 		{
 			Vector2i val = PointToDataIndex(point, mCollisionLayer);
 			
-			// This is an integer division, so a tile size above 32 gives 0 and the downward walk
-			// never ends unless it hits a solid cell.
-			int yChange = 32 / mGridTileSize.X;
+			// Steps 32 pixels in whole tiles, at least one tile for tiles above 32 pixels.
+			int yChange = System.Math.Max(1, 32 / mGridTileSize.X);
 			
 			int yy = val.Y;
 			while (yy > 0)
@@ -489,8 +488,8 @@ namespace LifeOfPixel
 		{
 			Vector2i val = PointToDataIndex(point, mCollisionLayer);
 			
-			// Same 32-pixel stride and the same zero risk for large tiles as in GetFloorHeight.
-			int yChange = 32 / mGridTileSize.X;
+			// Same 32-pixel stride as in GetFloorHeight.
+			int yChange = System.Math.Max(1, 32 / mGridTileSize.X);
 			
 			int yy = val.Y;
 			while (yy > 0)

@@ -174,6 +174,14 @@ namespace LifeOfPixel.Tests
 			Assert.True(Player.Position.Y < climbed - 40);
 			Assert.NotNull(Player.mLadder);
 
+			// A second jump while falling starts from no vertical speed, as the first one does.
+			Play(0);
+			GameRun.Frames("Cross\n");
+			float lift = Player.Velocity.Y;
+			Hold("", p => p.Velocity.Y < -5, 120);
+			GameRun.Frames("Cross\n");
+			Assert.Equal(lift, Player.Velocity.Y, 0.5f);
+
 			// Destructible platform: jumped onto from the right, it carries the player, then breaks.
 			Play(6);
 			float floor = Player.Position.Y;

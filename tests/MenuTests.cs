@@ -287,6 +287,11 @@ namespace LifeOfPixel.Tests
 			Assert.True(Shown("Credits.png"));
 			Press();
 			Assert.Same(Ui.mMainMenu, Ui.mCurrentScreen);
+
+			// The last level's time is saved as well.
+			float time = Progress.GetLevelBestTime(71);
+			GameRun.Start(keepSave: true);
+			Assert.Equal(time, Progress.GetLevelBestTime(71));
 		}
 
 		[Fact]

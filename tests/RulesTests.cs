@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
@@ -223,6 +225,16 @@ namespace LifeOfPixel.Tests
 			Assert.Equal(0u, w.GetCollision(new Vector2(330, 330)));
 			Assert.Equal(1u, w.GetCollision(new Vector2(330, 10)));
 			Assert.Equal(64.0f, w.GetFloorHeight(new Vector2(335, 450)));
+
+			// Tiles wider than 32 pixels: both searches step down a row at a time, also from a
+			// solid cell (the ledge's row is 6).
+			w.mGridTileSize = new Vector2i(64, 64);
+			ledgeX = 22 * 64 + 32;
+			Task<float> floor = Task.Run(() => w.GetFloorHeight(new Vector2(ledgeX, 600)));
+			Task<float> ceiling = Task.Run(() => w.GetCeilingHeight(new Vector2(ledgeX, 400)));
+			Assert.True(floor.Wait(5000) && ceiling.Wait(5000));
+			Assert.Equal(7 * 64.0f, floor.Result);
+			Assert.Equal(6 * 64.0f, ceiling.Result);
 		}
 
 		class Probe : GameEntity
@@ -338,6 +350,23 @@ namespace LifeOfPixel.Tests
 			Game.mCurrentLevel = 0;
 			TilemapManager.Instance.LoadTilemap();
 			Assert.Equal(Game.ScrollType.Scroll, Game.mScrollType);
+
+			// A device region that writes decimals with a comma reads the files' points the same.
+			CultureInfo region = CultureInfo.CurrentCulture;
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				Game.mCurrentLevel = LevelWith("source=\"PlatformBreak.tsx\"");
+				TilemapManager.Instance.LoadTilemap();
+				Assert.Equal(0.5f, TilemapManager.Instance.mTileSets.Single(s => s.mImagePath.EndsWith("/Platform.png")).GetProperties(0).mSpeed);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = region;
+			}
 		}
 
 		/// <summary>

@@ -390,13 +390,17 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 		}
 	}
 
-	public class FontMap
+	public class FontMap : System.IDisposable
 	{
 		public Font Font { get; private set; }
 
 		public FontMap(Font font, int fontMapWidth)
 		{
 			Font = font;
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 
