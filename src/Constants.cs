@@ -48,7 +48,7 @@ namespace LifeOfPixel
     	public const float BORDER_THRESHOLD_TO_SCROLL_SCREEN = 200;
     	public const float CAMERA_MOVEMENT_SPEED = 0.33f;
     	/// <summary>
-    	/// Matches the 64 entries of LEVEL_FLOW, one special collectible per level.
+    	/// One special collectible in each of the 64 levels of the eight standard machines.
     	/// </summary>
     	public const int TOTAL_SPECIAL_COLLECTIBLES = 64;
     	

@@ -31,7 +31,7 @@ namespace LifeOfPixel
 		public EntityShot()
 		{
 			// Each level folder must hold its own shot.png.
-			Sprite = Game_TextureLibrary.SpriteFromFile( "/Application/assets/levels/" + Game.GetCurrentLevelPath() + "/shot.png" );
+			Sprite = Game_TextureLibrary.SpriteFromFile( Constants.LEVELS_PATH + Game.GetCurrentLevelPath() + "/shot.png" );
             CollisionBounds = GetCollisionBounds( Sprite );
 			GravityForce = SHOT_GRAVITY;
 			AirFriction = SHOT_AIR_FRICTION;

@@ -238,7 +238,7 @@ namespace LifeOfPixel
         public void SetupScreenFromFile()
         {
             string l_lvlName = "";
-            string l_path = "/Application/assets/levels/" + Game.GetCurrentLevelPath() + "/" + Game.GetCurrentLevelName() + ".txt";
+            string l_path = Constants.LEVELS_PATH + Game.GetCurrentLevelPath() + "/" + Game.GetCurrentLevelName() + ".txt";
             if (System.IO.File.Exists(l_path))
             {
                 using (System.IO.StreamReader file = new System.IO.StreamReader(l_path))

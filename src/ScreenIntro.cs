@@ -220,7 +220,7 @@ namespace LifeOfPixel
                 mShowingIntro = false;
             }
             
-            string fileName = "/Application/assets/levels/" + Game.GetCurrentLevelPath() + "/" + filename + ".txt";
+            string fileName = Constants.LEVELS_PATH + Game.GetCurrentLevelPath() + "/" + filename + ".txt";
             
             List<string> lines = new List<string>();
             mTextLabel = new List<Label>();
@@ -256,7 +256,7 @@ namespace LifeOfPixel
             //The intro screen has a sprite with the text baked in, otherwise it interferes with level names and descriptions
             IntroScreenSprite = null;
             // The intro image is optional and drawn at 1:1 scale from the bottom-left corner.
-            string introScreenName = "/Application/assets/levels/" + Game.GetCurrentLevelPath() + "/Intro.png";
+            string introScreenName = Constants.LEVELS_PATH + Game.GetCurrentLevelPath() + "/Intro.png";
             if( File.Exists( introScreenName ) )
             {
                 IntroScreenSprite = Game_TextureLibrary.SpriteFromFile( introScreenName );

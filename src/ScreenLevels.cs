@@ -217,7 +217,7 @@ namespace LifeOfPixel
             {
                 // Thumbnail names are built as Thumb01 to Thumb08; this pattern only covers
                 // single-digit level numbers.
-                string textureName = "/Application/assets/levels/" + mMachine.ToString() + "/Thumb0" + (i + 1) + ".png";
+                string textureName = Constants.LEVELS_PATH + mMachine.ToString() + "/Thumb0" + (i + 1) + ".png";
                 LoadedButton[i] = Support.Menu_TextureLibrary.SpriteFromFile(textureName);
             }
 

@@ -240,7 +240,7 @@ namespace LifeOfPixel
 		    // last layer that sets it wins.
 		    Game.mScrollType = Game.ScrollType.Scroll;
 			
-			string filename = "/Application/assets/levels/"+Game.GetCurrentLevelPath()+"/" + Game.GetCurrentLevelName()+".tmx";
+			string filename = Constants.LEVELS_PATH+Game.GetCurrentLevelPath()+"/" + Game.GetCurrentLevelName()+".tmx";
 
 			String xmlDataString = System.IO.File.ReadAllText(filename);
 			
@@ -265,7 +265,7 @@ namespace LifeOfPixel
 					{
 						// An external tileset file is resolved relative to the level folder, and
 						// its image path relative to that file's own folder.
-						string tileSetXML = System.IO.File.ReadAllText("/Application/assets/levels/"+Game.GetCurrentLevelPath()+"/" + att.Value);
+						string tileSetXML = System.IO.File.ReadAllText(Constants.LEVELS_PATH+Game.GetCurrentLevelPath()+"/" + att.Value);
 						XDocument tileSetXMLDoc = XDocument.Parse(tileSetXML);
 						tsElem = tileSetXMLDoc.Elements("tileset").First();
 						rootPath = Path.GetDirectoryName(att.Value)+"/";							
