@@ -54,8 +54,8 @@ namespace LifeOfPixel
 				// The string is comma-separated gids read row by row from the top, so the loop
 				// below walks rows from mLayerHeight-1 down to 0 to match. It must hold exactly
 				// width*height entries, or grid[itr] runs past the end.
-				var spaces = gidString.Split(',');
-				uint[] grid = spaces.Select(x => uint.Parse(x)).ToArray();
+				var gidStrings = gidString.Split(',');
+				uint[] grid = gidStrings.Select(x => uint.Parse(x)).ToArray();
 
 				// One SpriteList per distinct gid is created on first use and reused after that,
 				// so every tile with the same gid is batched into one list.
@@ -90,34 +90,34 @@ namespace LifeOfPixel
 								tileLUT.Add(gid, bgLUT);
 							}
 		
-							TileSet tile = bgLUT.mTileSet;
+							TileSet lookupTile = bgLUT.mTileSet;
 							// Local index within the tileset, split into column and row. For
-							// example, with 4 tiles across, lidg 6 gives yg 1 and xg 2.
-							int lidg = (int)(gid - tile.mFirstGID);
-							int yg = lidg / tile.mSprite.TextureInfo.NumTiles.X;
-							int xg = lidg - (yg * tile.mSprite.TextureInfo.NumTiles.X);
+							// example, with 4 tiles across, srcGID 6 gives srcY 1 and srcX 2.
+							int srcGID = (int)(gid - lookupTile.mFirstGID);
+							int srcY = srcGID / lookupTile.mSprite.TextureInfo.NumTiles.X;
+							int srcX = srcGID - (srcY * lookupTile.mSprite.TextureInfo.NumTiles.X);
 
-							Tile gent = new Tile() {mSprite = new SpriteTile( tile.mSprite.TextureInfo), mSize = tile.mTileSize};
+							Tile bgTile = new Tile() {mSprite = new SpriteTile( lookupTile.mSprite.TextureInfo), mSize = lookupTile.mTileSize};
 								
 							// The tile row is flipped because the texture's tile rows count from
 							// the bottom while tileset rows count from the top.
-							gent.mSprite.TileIndex2D = new Vector2i( xg, (tile.mSprite.TextureInfo.NumTiles.Y-1)-yg );	
+							bgTile.mSprite.TileIndex2D = new Vector2i( srcX, (lookupTile.mSprite.TextureInfo.NumTiles.Y-1)-srcY );	
 								
 							// Tiles are placed on the world grid size, not on the tileset's own
 							// tile size. Scale stretches each one to the tileset tile size.
-							gent.mSprite.Position = new Vector2(j * gridSize.X, i * gridSize.Y);
-							gent.mSprite.Scale = new Vector2(gent.mSize.X, gent.mSize.Y);
+							bgTile.mSprite.Position = new Vector2(j * gridSize.X, i * gridSize.Y);
+							bgTile.mSprite.Scale = new Vector2(bgTile.mSize.X, bgTile.mSize.Y);
 
 							//get animation setup
-							if (tile.mDataPropertyList.Count > 0) 
+							if (lookupTile.mDataPropertyList.Count > 0) 
 							{
-								TileSet.DataProperties dataProperty = tile.mDataPropertyList[0];
-								Support.AnimationAction anim = new Support.AnimationAction(gent.mSprite, 0, dataProperty.mNumFrames, dataProperty.mAnimSpeed, true);
-								gent.mSprite.RunAction(anim);
+								TileSet.DataProperties dataProperty = lookupTile.mDataPropertyList[0];
+								Support.AnimationAction anim = new Support.AnimationAction(bgTile.mSprite, 0, dataProperty.mNumFrames, dataProperty.mAnimSpeed, true);
+								bgTile.mSprite.RunAction(anim);
 							}
 
-							Tiled.RotateSprite(grid[itr], ref gent.mSprite);
-							bgLUT.mSpriteList.AddChild(gent.mSprite);
+							Tiled.RotateSprite(grid[itr], ref bgTile.mSprite);
+							bgLUT.mSpriteList.AddChild(bgTile.mSprite);
 							
 						}
 						++itr;

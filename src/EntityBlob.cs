@@ -155,7 +155,7 @@ namespace LifeOfPixel
 	            
 	            // The probe uses the edge in the move direction; with MoveDirection 0 the probe
 	            // offset is 0.
-	            if(DetectEgdeCollision(FMath.Sign(Velocity.X) * CollisionBounds.Max.X))
+	            if(DetectEdgeCollision(FMath.Sign(Velocity.X) * CollisionBounds.Max.X))
 	            {
                     // Zeroing X also keeps the sprite from flipping this tick; it faces the new
                     // way next tick.

@@ -161,7 +161,7 @@ namespace LifeOfPixel
 	            Velocity = new Vector2(MoveDirection * GUN_WALKER_MOVE_SPEED, 0.0f);
 	            
                 // On an edge, but can move in directions 
-	            if(DetectEgdeCollision(FMath.Sign(Velocity.X) * CollisionBounds.Max.X))
+	            if(DetectEdgeCollision(FMath.Sign(Velocity.X) * CollisionBounds.Max.X))
 	            {
 	                Velocity.X = 0.0f;
 	                MoveDirection = -MoveDirection;

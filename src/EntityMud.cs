@@ -154,7 +154,7 @@ namespace LifeOfPixel
 	            Velocity = new Vector2(MoveDirection * MUD_MOVE_SPEED, 0.0f);
 	            
 	            // The probe uses the edge in the move direction, scaled by the bounds' half width.
-	            if(DetectEgdeCollision(FMath.Sign(Velocity.X) * CollisionBounds.Max.X))
+	            if(DetectEdgeCollision(FMath.Sign(Velocity.X) * CollisionBounds.Max.X))
 	            {
                     // Zeroing X also stops the sprite from flipping this tick.
                     Velocity.X = 0.0f;

@@ -152,7 +152,7 @@ namespace LifeOfPixel
 				mIdleTime += dt;
 				// The idle timer cycles every 3 seconds and blinks for the first 0.25 s of each
 				// cycle. A random start offset from SetAnimation keeps blinks from lining up.
-				float time = (float)(mIdleTime % 3.0f);
+				float time = mIdleTime % 3.0f;
 				if (time < 0.25f)
 				{
 					SetAnimation("Blink");
@@ -256,18 +256,18 @@ namespace LifeOfPixel
 			// The test point sits at the top edge when climbing up and at the feet when climbing
 			// down, so it always leads in the direction of travel.
 			Vector2 position = Position + (Vector2.UnitY * verticalAxis * LADDER_CLIMB_SPEED);
-			Vector2 liquidTestPoint = Vector2.Zero;
+			Vector2 climbTestPoint = Vector2.Zero;
 			if (verticalAxis > 0)
 			{
 				if (CurrentAnimation != "Walk")
 					SetAnimation("Walk");
-				liquidTestPoint = new Vector2(position.X + CollisionBounds.Center.X, position.Y + CollisionBounds.Max.Y);
+				climbTestPoint = new Vector2(position.X + CollisionBounds.Center.X, position.Y + CollisionBounds.Max.Y);
 			}
 			else if (verticalAxis < 0)
 			{
 				if (CurrentAnimation != "Walk")
 					SetAnimation("Walk");
-				liquidTestPoint = new Vector2(position.X + CollisionBounds.Center.X, position.Y);
+				climbTestPoint = new Vector2(position.X + CollisionBounds.Center.X, position.Y);
 			}
 			else
 			{
@@ -279,14 +279,14 @@ namespace LifeOfPixel
 			// Outside the ladder, moving is allowed only into an empty tile or another ladder.
 			// With no vertical input the test point stays at zero, so only the second branch can
 			// move the player.
-			if ((verticalAxis != 0.0f) && (bounds.IsInside(liquidTestPoint) == false))
+			if ((verticalAxis != 0.0f) && (bounds.IsInside(climbTestPoint) == false))
 			{
-				if ((WorldLayer.Instance.GetCollision(liquidTestPoint) == 0) || ((EntityLadder.IsPointInsideAnyLadder(liquidTestPoint) != null)))
+				if ((WorldLayer.Instance.GetCollision(climbTestPoint) == 0) || ((EntityLadder.IsPointInsideAnyLadder(climbTestPoint) != null)))
 				{
 					Position = position;
 				}
 			}
-			else if (bounds.IsInside(liquidTestPoint))
+			else if (bounds.IsInside(climbTestPoint))
 			{
 				Position = position;
 			}
@@ -437,7 +437,7 @@ namespace LifeOfPixel
 			// impulses are added.
 			Velocity = new Vector2(FMath.Clamp(Velocity.X, -MAX_VELOCITY, MAX_VELOCITY), FMath.Clamp(Velocity.Y, -MAX_VELOCITY, MAX_VELOCITY));
 			
-			if (Velocity.X < -0.1f)
+			if (Velocity.X < -IdleAnimationSpeedThreshold)
 				BodySprite.FlipU = false;
 			if (Velocity.X > IdleAnimationSpeedThreshold)
 				BodySprite.FlipU = true;
@@ -462,7 +462,7 @@ namespace LifeOfPixel
 			if (CurrentAnimation != null)
 			{
 				// remove if playing
-				BodySprite.StopAction((AnimationAction)AnimationTable[CurrentAnimation]);
+				BodySprite.StopAction(AnimationTable[CurrentAnimation]);
 			}
 			CurrentAnimation = animation;
 			BodySprite.RunAction(AnimationTable[animation]);
@@ -593,8 +593,8 @@ namespace LifeOfPixel
 			// Particles start below the body's centre by half the collision height, which is
 			// roughly at the feet.
 			Vector2 point = GetCollisionCenter(BodySprite) - Vector2.UnitY * CollisionBounds.Center.Y;
-			Vector4 debisColor = new Vector4(1, 1, 1, 1.0f);
-			Game.Instance.ParticleEffects.AddParticlesBurst(count, point, Vector2.UnitY, debisColor, power, 0.75f);
+			Vector4 debrisColor = new Vector4(1, 1, 1, 1.0f);
+			Game.Instance.ParticleEffects.AddParticlesBurst(count, point, Vector2.UnitY, debrisColor, power, 0.75f);
 		}
 
 		public bool CanBeSeenFrom(Vector2 point)

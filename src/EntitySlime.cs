@@ -132,7 +132,7 @@ namespace LifeOfPixel
 			ChangeDirection = false;
 			// Looks ahead by horizontal times vertical speed, 3 × 12 = 36 units, to avoid hopping
 			// off a ledge.
-			if (DetectEgdeCollision (MoveDirection * SLIME_JUMP_X_SPEED * SLIME_JUMP_Y_SPEED))
+			if (DetectEdgeCollision (MoveDirection * SLIME_JUMP_X_SPEED * SLIME_JUMP_Y_SPEED))
 			{
 				MoveDirection = -MoveDirection;
 			}

@@ -157,7 +157,7 @@ namespace LifeOfPixel
 			ChangeDirection = false;
 
 			// Probes ahead by direction times 36 and turns back if a ledge is found there.
-			if (DetectEgdeCollision(MoveDirection * (3.0f * SPARE1_JUMP_Y_SPEED)) == true)
+			if (DetectEdgeCollision(MoveDirection * (3.0f * SPARE1_JUMP_Y_SPEED)) == true)
 			{
 				MoveDirection = -MoveDirection;
 			}

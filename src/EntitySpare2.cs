@@ -158,7 +158,7 @@ namespace LifeOfPixel
 			ChangeDirection = false;
 
 			// Probes ahead by direction times 56 and turns back if a ledge is found there.
-			if (DetectEgdeCollision(MoveDirection * (4.0f * SPARE2_JUMP_Y_SPEED)) == true)
+			if (DetectEdgeCollision(MoveDirection * (4.0f * SPARE2_JUMP_Y_SPEED)) == true)
 			{
 				MoveDirection = -MoveDirection;
 			}

@@ -116,7 +116,7 @@ namespace LifeOfPixel
 
 			// Probes one collision half-width ahead; at a ledge it stops this frame and turns
 			// around.
-			if (DetectEgdeCollision (FMath.Sign (Velocity.X) * CollisionBounds.Max.X))
+			if (DetectEdgeCollision (FMath.Sign (Velocity.X) * CollisionBounds.Max.X))
 			{
 				Velocity.X = 0;
 				MoveDirection = -MoveDirection;

@@ -110,7 +110,7 @@ namespace LifeOfPixel
 
 				// Lookahead is 6 × 20 = 120 units; a ledge there makes it leap away from the
 				// player instead.
-				if (DetectEgdeCollision (MoveDirection * TEETH_JUMP_X_SPEED * TEETH_JUMP_Y_SPEED))
+				if (DetectEdgeCollision (MoveDirection * TEETH_JUMP_X_SPEED * TEETH_JUMP_Y_SPEED))
 				{
 					MoveDirection = -MoveDirection;
 				}

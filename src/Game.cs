@@ -387,11 +387,10 @@ namespace LifeOfPixel
 				float worldWidth			= WorldLayer.Instance.mCollisionLayer.mLayerWidth  * WorldLayer.Instance.mGridTileSize.X;
 				float worldHeight			= WorldLayer.Instance.mCollisionLayer.mLayerHeight * WorldLayer.Instance.mGridTileSize.Y;
 
-				Vector2 cameraCenter		= CameraCenter;
 
 				// Toggles on every frame the shoulder check is true; whether it flips once per
 				// press depends on PlayerInput.
-				if ( PlayerInput.LeftSholderButton( ) && Constants.CHEAT_ENABLE_DEBUG_CAMERA  ) {
+				if ( PlayerInput.LeftShoulderButton( ) && Constants.CHEAT_ENABLE_DEBUG_CAMERA  ) {
 					m_debugCamera = !m_debugCamera;
 				}
 
@@ -441,7 +440,7 @@ namespace LifeOfPixel
 					{
 						float dX			= (CameraTarget.X - CameraCenter.X);
 						float factorX		= FMath.Abs(dX) / Constants.SCENE_VIEWPORT.X;
-						float speedX		= factorX * factorX * Constants.SCENE_VIEWPORT.X * 0.5f * 0.33f;
+						float speedX		= factorX * factorX * Constants.SCENE_VIEWPORT.X * 0.5f * Constants.CAMERA_MOVEMENT_SPEED;
 					
 						if( speedX > 0.5f ) {
 							CameraCenter 	= new Vector2(	CameraCenter.X + FMath.Sign(dX) * speedX, 
@@ -450,7 +449,7 @@ namespace LifeOfPixel
 					
 						float dY			= (CameraTarget.Y - CameraCenter.Y);
 						float factorY		= FMath.Abs(dY) / Constants.SCENE_VIEWPORT.Y;
-						float speedY		= factorY * factorY * Constants.SCENE_VIEWPORT.Y * 0.5f * 0.33f;
+						float speedY		= factorY * factorY * Constants.SCENE_VIEWPORT.Y * 0.5f * Constants.CAMERA_MOVEMENT_SPEED;
 					
 						if( speedY > 0.5f ) {
 							CameraCenter 	= new Vector2(	CameraCenter.X, 
@@ -785,7 +784,7 @@ namespace LifeOfPixel
 		public TileSet(string name, string imagePath, uint32 firstGID, int imageWidth, int imageHeight, int tileWidth, int tileHeight) 
 		{
 			mName = name;
-			mImagePath = "/Application/assets/levels/" + Game.GetCurrentLevelPath() + "/" + imagePath;
+			mImagePath = Constants.LEVELS_PATH + Game.GetCurrentLevelPath() + "/" + imagePath;
 			// Flag bits are cleared so LookupTileSet compares raw ids.
 			mFirstGID = Tiled.ClearFlags(firstGID);
 			mImageSize = new Vector2i(imageWidth, imageHeight);
@@ -829,10 +828,10 @@ namespace LifeOfPixel
 		{
 			//don't build map collision if this is BKG
 			if (generateCollision) {		
-				string[] filename = mImagePath.Split('/');
+				string[] pathParts = mImagePath.Split('/');
 				// Files whose name starts with "BKG" get no collision map; a name shorter than
 				// three characters throws.
-				if (filename[filename.Length - 1].Substring(0, 3).ToUpper() != "BKG") {
+				if (pathParts[pathParts.Length - 1].Substring(0, 3).ToUpper() != "BKG") {
 					mCollisionMap = Support.BuildCollisionMap(mImagePath);
 				}
 			}

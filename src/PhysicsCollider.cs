@@ -87,9 +87,9 @@ namespace LifeOfPixel
 								// closer than 80% of the summed radii before the box check runs.
 								float minDist = (lRadius + rRadius) * scale;
 								Vector2 secondToFirst = rCenter - lCenter;
-								float secondToFirstDist = secondToFirst.LengthSquared();
+								float secondToFirstDistSq = secondToFirst.LengthSquared();
 
-								if (secondToFirstDist < (minDist * minDist))
+								if (secondToFirstDistSq < (minDist * minDist))
 								{
 									Bounds2 lBounds = GetScaledCollisionBounds(typeset1[lIdx].bounds, l.Position, 0.875f);
 									Bounds2 rBounds = GetScaledCollisionBounds(typeset2[rIdx].bounds, r.Position, 0.875f);

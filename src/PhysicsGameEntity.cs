@@ -181,20 +181,20 @@ namespace LifeOfPixel
 				//ensure converted to track pos
 				if(IsAntiGravity())	
 				{
-					var posdbg = GetLowerPosition();
+					var lowerPos = GetLowerPosition();
 					
 					// ensure no edge artifact
-					var basePosA = posdbg - new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
-					var basePosB = posdbg + new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
+					var basePosA = lowerPos - new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
+					var basePosB = lowerPos + new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
 					var heightA = WorldLayer.Instance.GetFloorHeightPureHD(basePosA);
 					var heightB = WorldLayer.Instance.GetFloorHeightPureHD(basePosB);	
 					
-					if(posdbg.Y < heightA)	
+					if(lowerPos.Y < heightA)	
 					{
 						Velocity.Y = 0.0f;	
 						ClampToCeiling(heightA);
 					}	
-					else if(posdbg.Y < heightB)	
+					else if(lowerPos.Y < heightB)	
 					{
 						Velocity.Y = 0.0f;	
 						ClampToCeiling(heightB);
@@ -202,22 +202,20 @@ namespace LifeOfPixel
 				}
 				else
 				{					
-					var posdbg = GetUpperPosition();
-					var posdbg2 = GetLowerPosition();
-					var posdbg3 = GetBasePosition();
+					var upperPos = GetUpperPosition();
 					
 					// ensure no edge artifact
-					var basePosA = posdbg - new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
-					var basePosB = posdbg + new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
+					var basePosA = upperPos - new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
+					var basePosB = upperPos + new Vector2(CollisionBounds.Center.X * ENTITY_EDGE_LENIENCE, 0.0f);
 					var heightA = WorldLayer.Instance.GetCeilingHeightPureHD(basePosA);
 					var heightB = WorldLayer.Instance.GetCeilingHeightPureHD(basePosB);	
 					
-					if(posdbg.Y > heightA)	
+					if(upperPos.Y > heightA)	
 					{
 						Velocity.Y = 0.0f;	
 						ClampToCeiling(heightA);
 					}	
-					else if(posdbg.Y > heightB)	
+					else if(upperPos.Y > heightB)	
 					{
 						Velocity.Y = 0.0f;	
 						ClampToCeiling(heightB);
@@ -227,7 +225,7 @@ namespace LifeOfPixel
 				
 				// Pre-move position, reused below to take the ground height from before a wall
 				// hit.
-				var posDebug = Position;
+				var preMovePos = Position;
 				
 				if(mAttachedToEntity == null)
 				{
@@ -271,7 +269,7 @@ namespace LifeOfPixel
 				var wallDetect = DetectWallCollision();
 				// Push back one unit per step against the motion while blocked, at most
 				// |Velocity.X|+1 units; a Velocity.X of 3.5 allows five steps.
-				var wallCount = Velocity.X > 0 ? FMath.Abs(Velocity.X) : FMath.Abs(Velocity.X);
+				var wallCount = FMath.Abs(Velocity.X);
 				wallCount += 1;
 				while((DetectWallCollision() == 2) && (Math.Abs(Velocity.X) > 0.0f) && wallCount > 0)
 				{
@@ -294,7 +292,7 @@ namespace LifeOfPixel
 				}
 				if(wallDetect != 0)
 				{
-					basePos = GetAdjustedGroundHeight(GetBasePosition(posDebug));
+					basePos = GetAdjustedGroundHeight(GetBasePosition(preMovePos));
 					if(db)
 					{
 						System.Console.Write("gh2 {0} \n", basePos);
@@ -383,22 +381,21 @@ namespace LifeOfPixel
 			
 			if(FMath.Sign(Velocity.X) < 0)
 			{
-				worldPos.X = worldPos.X - CollisionBounds.Center.X * 1.0f;
+				worldPos.X = worldPos.X - CollisionBounds.Center.X;
 			}
 			else if(FMath.Sign(Velocity.X) > 0)
 			{
-				worldPos.X = worldPos.X + CollisionBounds.Center.X * 1.0f;
+				worldPos.X = worldPos.X + CollisionBounds.Center.X;
 			}
 			
-			float isX = 0.0f;
-			float ieX = 0.0f;
-			var midY = CollisionBounds.Size.Y;
+			float worldMinX = 0.0f;
+			float worldMaxX = 0.0f;
 			
 			worldPos.X = (int)worldPos.X;
 			
-			WorldLayer.Instance.GetWorldXBounds(ref isX, ref ieX);
+			WorldLayer.Instance.GetWorldXBounds(ref worldMinX, ref worldMaxX);
 			
-			if(worldPos.X < isX || worldPos.X > ieX)
+			if(worldPos.X < worldMinX || worldPos.X > worldMaxX)
 			{
 				return 2;
 			}			
@@ -448,7 +445,7 @@ namespace LifeOfPixel
 		/// True when the floor under the base and the floor distanceX ahead differ by more than 16
 		/// units.
 		/// </summary>
-		public bool DetectEgdeCollision(float distanceX)
+		public bool DetectEdgeCollision(float distanceX)
 		{
 			float lY = WorldLayer.Instance.GetFloorHeight(GetBasePosition(Position));
 			float rY = WorldLayer.Instance.GetFloorHeight(GetBasePosition(Position + new Vector2(distanceX, 0.0f)));
@@ -493,11 +490,11 @@ namespace LifeOfPixel
 			
 			var preV = Position;
 			
-			float isX = 0.0f;
-			float ieX = 0.0f;
-			WorldLayer.Instance.GetWorldXBounds(ref isX, ref ieX);
+			float worldMinX = 0.0f;
+			float worldMaxX = 0.0f;
+			WorldLayer.Instance.GetWorldXBounds(ref worldMinX, ref worldMaxX);
 			
-			Position = new Vector2(FMath.Clamp(Position.X, isX - CollisionBounds.Center.X, ieX - CollisionBounds.Center.X), newPosY);
+			Position = new Vector2(FMath.Clamp(Position.X, worldMinX - CollisionBounds.Center.X, worldMaxX - CollisionBounds.Center.X), newPosY);
 			
 			Position = new Vector2(Position.X, newPosY);
 			

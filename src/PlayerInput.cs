@@ -136,7 +136,7 @@ namespace LifeOfPixel
 			return false;
 		}
 		
-		public static bool LeftSholderButton()
+		public static bool LeftShoulderButton()
 		{
 			if(Input2.GamePad0.L.Press)
 			{

@@ -138,9 +138,8 @@ namespace LifeOfPixel
 				
 				foreach (RawSpriteTile sprite in list.m_CompleteList.Sprites)
 				{
-					Game game = Game.Instance;
 					TRS quad = sprite.Quad;
-					if (game.IsBoundOnScreen(quad.Bounds2()))
+					if (Game.Instance.IsBoundOnScreen(quad.Bounds2()))
 					{
 						list.m_DrawList.Sprites.Add(sprite);
 					}
@@ -361,8 +360,7 @@ namespace LifeOfPixel
 			{
 				if (mCollisionLayer.mCollisionHD[val.X,d] == false)
 				{
-					float height = d * (mGridTileSize.Y / cHD_Definition);
-					return height;
+					return d * (mGridTileSize.Y / cHD_Definition);
 				}
 			}
 			
@@ -403,14 +401,12 @@ namespace LifeOfPixel
 						{
 							if (mCollisionLayer.mCollisionHD[xx2,yy2] == false)
 							{
-								float height = yy2 * (mGridTileSize.Y / cHD_Definition);
-								return height;
+								return yy2 * (mGridTileSize.Y / cHD_Definition);
 							}
 						}
 					}
 					
-					float retHeigh = i * mGridTileSize.Y;	
-					return retHeigh;
+					return i * mGridTileSize.Y;
 				}
 				prev = i;
 				
@@ -475,8 +471,7 @@ namespace LifeOfPixel
 			{
 				if (mCollisionLayer.mCollisionHD[val.X,d] == true)
 				{
-					float height = d * (mGridTileSize.Y / cHD_Definition);
-					return height;
+					return d * (mGridTileSize.Y / cHD_Definition);
 				}
 			}
 			
@@ -514,14 +509,12 @@ namespace LifeOfPixel
 						{
 							if (mCollisionLayer.mCollisionHD[xx2,yy2] == true)
 							{
-								float height = yy2 * (mGridTileSize.Y / cHD_Definition);
-								return height;
+								return yy2 * (mGridTileSize.Y / cHD_Definition);
 							}
 						}
 					}
 					
-					float retHeight = d * mGridTileSize.Y;	
-					return retHeight;
+					return d * mGridTileSize.Y;
 				}
 			}
 			

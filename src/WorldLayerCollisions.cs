@@ -110,13 +110,13 @@ namespace LifeOfPixel
 					
 					dgColMap = new bool[lookupTile.mTileSize.X, lookupTile.mTileSize.Y];
 					
-					uint xx3 = (uint)(srcX * lookupTile.mTileSize.X);
-					uint yy3 = (uint)(srcY * lookupTile.mTileSize.Y);
-					for (int yy2 = 0, tileY = (int)yy3; yy2 < lookupTile.mTileSize.Y; yy2++, tileY++)
+					int tilePixelX = srcX * lookupTile.mTileSize.X;
+					int tilePixelY = srcY * lookupTile.mTileSize.Y;
+					for (int yy2 = 0, tileY = tilePixelY; yy2 < lookupTile.mTileSize.Y; yy2++, tileY++)
 					{
-						for (int rr = lookupTile.mTileSize.X - 1, reverseX = (int)xx3; rr >= 0; rr--, reverseX++)
+						for (int rr = lookupTile.mTileSize.X - 1, tileX = tilePixelX; rr >= 0; rr--, tileX++)
 						{
-							dgColMap[rr, yy2] = lookupTile.mCollisionMap[(tileY * lookupTile.mImageSize.X + reverseX)];
+							dgColMap[rr, yy2] = lookupTile.mCollisionMap[(tileY * lookupTile.mImageSize.X + tileX)];
 						}
 					}
 					// Needs a square tile, since RotateMatrix allocates n by n using only the
