@@ -152,9 +152,9 @@ namespace LifeOfPixel
             EntityPlayer player = Game.Instance.Player;
             // Collection is a plain overlap of world-space bounds, being local bounds offset by
             // position, and it removes the pickup on the first frame of contact.
-            Bounds2 botBandBounds = CollisionBounds + Position;
+            Bounds2 collectibleBounds = CollisionBounds + Position;
             Bounds2 playerColBounds = player.CollisionBounds + player.Position;
-            if( Game_TextureLibrary.DoBoundsOverlap( botBandBounds, playerColBounds ) )
+            if( Game_TextureLibrary.DoBoundsOverlap( collectibleBounds, playerColBounds ) )
             {
                 if( mType == Type.Door )
                 {

@@ -18,7 +18,7 @@ namespace LifeOfPixel
 		/// These statics are shared by every exit door and are only used to log an average frame
 		/// rate when the level ends.
 		/// </summary>
-		static int m_dbGameCount = 0;
+		static int m_dbFrameCount = 0;
 		static float m_dbFrameTime = 0.0f;
 		
 		public EntityExit(string fileName)
@@ -59,17 +59,17 @@ namespace LifeOfPixel
 			Bounds2 playerBB = player.CollisionBounds + player.Position;
 			
 			m_dbFrameTime += dt;
-			++m_dbGameCount;
+			++m_dbFrameCount;
 			// open door and player has collided with it
 			if ( (mExitActive && Support.Game_TextureLibrary.DoBoundsOverlap(doorBB, playerBB)) ||
 			     (Constants.CHEAT_LEVEL_SKIP_ENABLE && PlayerInput.TriangleButton()) ||        // CHEATS
-			     (Constants.CHEAT_AUTO_LEVEL_SKIP_ENABLE && m_dbGameCount > 200))
+			     (Constants.CHEAT_AUTO_LEVEL_SKIP_ENABLE && m_dbFrameCount > 200))
 			{
 				
 				// Average fps is frame count divided by total time. For example, 200 frames over 4
 				// seconds gives 50. The counters reset at each level exit.
-				float avgfps = (1.0f/(m_dbFrameTime /(float)m_dbGameCount));
-				m_dbGameCount = 0;
+				float avgfps = (1.0f/(m_dbFrameTime /(float)m_dbFrameCount));
+				m_dbFrameCount = 0;
 				m_dbFrameTime = 0.0f;
 				System.Console.WriteLine("avftime: " + Game.mCurrentLevel + " "+ avgfps);
 				

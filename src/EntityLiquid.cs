@@ -42,11 +42,11 @@ namespace LifeOfPixel
 			
 			EntityPlayer player = Game.Instance.Player;
 
-			Bounds2 pBounds = player.CollisionBounds + player.Position;
-			Bounds2 bBounds = CollisionBounds + Position;
+			Bounds2 playerBounds = player.CollisionBounds + player.Position;
+			Bounds2 liquidBounds = CollisionBounds + Position;
 			// The mInLiquid flag makes this run once per fall in, so the sound plays once and
 			// later frames leave the player alone.
-			if( !player.mInLiquid && bBounds.IsInside( pBounds.Center ) )
+			if( !player.mInLiquid && liquidBounds.IsInside( playerBounds.Center ) )
 			{
 				// When the player is close to the pool's position, less than 0.6 of the bounds'
 				// max X, they are centred on it horizontally; further off, X is kept.

@@ -77,10 +77,10 @@ namespace LifeOfPixel
 			base.Tick(dt);
 
 			//remove existing collision info, because we will update it elsewhere
-			Bounds2 collideBounds1 = this.CollisionBounds + this.Position;
+			Bounds2 platformBounds = this.CollisionBounds + this.Position;
 			// The old collision box is removed before moving, so the world grid never holds a
 			// stale box for this platform.
-			WorldLayer.Instance.RemoveCollision(collideBounds1);
+			WorldLayer.Instance.RemoveCollision(platformBounds);
 
 			//get amount we want to travel
 			float newMove = mEntityTime * FMath.PI * mSpeed;
@@ -94,10 +94,9 @@ namespace LifeOfPixel
 			Sprite.Position = newPos; 	//because the renderer is not attached to this object the render update below won't work! do manual update here 
 			
 			//now update the collision bounds
-			collideBounds1 = this.CollisionBounds + this.Position;
-			WorldLayer.Instance.AddCollision(collideBounds1);
+			platformBounds = this.CollisionBounds + this.Position;
+			WorldLayer.Instance.AddCollision(platformBounds);
 
-			int j = 0;
 			foreach( PhysicsGameEntity entity in PhysicsGameEntity.mPhysicsEntityList ) 
 			{
 				//don't bother if collidable is off
@@ -106,7 +105,6 @@ namespace LifeOfPixel
 
 				
 				//keep the parent up to date!
-				++j;
 
 				if( entity.mAttachedToEntity == this)
 				{
@@ -137,7 +135,6 @@ namespace LifeOfPixel
 					//     E                                      _
 					//                                          (o
 
-					Bounds2 collideBounds = this.CollisionBounds + this.Position;
 					Bounds2 collideWithBounds = GetCollideWithBounds(CollisionBounds, this.Position);
 
 					Vector2 min=collideWithBounds.Min;
@@ -156,13 +153,13 @@ namespace LifeOfPixel
 					{
 						
 						//work out the attach to box here
-						Vector2 left = entityPosInside - new Vector2(entity.CollisionBounds.Center.X*0.6f, 0.0f);
-						Vector2 right = entityPosInside + new Vector2(entity.CollisionBounds.Center.X*0.6f, 0.0f);
+						Vector2 left = entityPosInside - new Vector2(entity.CollisionBounds.Center.X*PhysicsGameEntity.ENTITY_EDGE_LENIENCE, 0.0f);
+						Vector2 right = entityPosInside + new Vector2(entity.CollisionBounds.Center.X*PhysicsGameEntity.ENTITY_EDGE_LENIENCE, 0.0f);
 						
-						Bounds2 bounds1 = GetAttachToBounds(CollisionBounds, this.Position, entity.IsAntiGravity());
+						Bounds2 attachBounds = GetAttachToBounds(CollisionBounds, this.Position, entity.IsAntiGravity());
 							
-						bool leftInside = bounds1.IsInside(left);
-						bool rightInside = bounds1.IsInside(right);
+						bool leftInside = attachBounds.IsInside(left);
+						bool rightInside = attachBounds.IsInside(right);
 
 						//our input has fallen below					
 						if( (leftInside || rightInside)&&

@@ -36,7 +36,7 @@ namespace LifeOfPixel
 
 		public EntityRobot (string filename, int numFrames, float animSpeed) : base()
 		{
-			Sprite = (SpriteTile)Support.Game_TextureLibrary.TiledSpriteFromFile(filename, numFrames, 1);
+			Sprite = Support.Game_TextureLibrary.TiledSpriteFromFile(filename, numFrames, 1);
 			
 			IdleAnimation = new Support.AnimationAction(Sprite, 0, numFrames, animSpeed, true);
 			
@@ -88,9 +88,9 @@ namespace LifeOfPixel
 				Sprite.FlipU = false;
 			}
 
-			MoveTime -= (float)dt;
-			MoveDelay -= (float)dt;
-			float y = HoverArea.Y;
+			MoveTime -= dt;
+			MoveDelay -= dt;
+			float hoverY = HoverArea.Y;
 			const float noise_range = 10 * 10f;
 			// Box of half the collision extent centred on Position, used to test overlap with
 			// world tiles.
@@ -104,31 +104,31 @@ namespace LifeOfPixel
 				// Touching world geometry forces an immediate re-aim and picks a new target height
 				// up to 100 units either side of HoverArea.Y.
 				MoveDelay = 0;
-				y = HoverArea.Y + Game.Instance.Random.NextSignedFloat() * noise_range;
+				hoverY = HoverArea.Y + Game.Instance.Random.NextSignedFloat() * noise_range;
 			}
 			// Roughly one check per 60 frames with a one-in-four chance of picking a new random
 			// target height.
 			if (FrameCount % 60 == 0 && (Game.Instance.Random.Next() % 4) == 0)
 			{
-				y = HoverArea.Y + Game.Instance.Random.NextSignedFloat() * noise_range;
+				hoverY = HoverArea.Y + Game.Instance.Random.NextSignedFloat() * noise_range;
 			}
 			// With ROBOT_SPEED_X_SCALAR at zero, this only eases horizontal speed 1.5% toward zero
 			// each frame.
-			float x = FMath.Lerp(Velocity.X, MoveDirection * ROBOT_SPEED_X_SCALAR, .015f);
+			float vx = FMath.Lerp(Velocity.X, MoveDirection * ROBOT_SPEED_X_SCALAR, .015f);
 			float vy = Velocity.Y;
 			// Above the target it sinks; more than ROBOT_HOVER_Y_RANGE below it rises, and in
 			// between only the bob term acts.
-			if (Position.Y > y)
+			if (Position.Y > hoverY)
 			{
 				vy += -ROBOT_MOVE_DOWN_SPEED;
 			}
-			if (Position.Y < (y - ROBOT_HOVER_Y_RANGE))
+			if (Position.Y < (hoverY - ROBOT_HOVER_Y_RANGE))
 			{
 				vy += ROBOT_MOVE_UP_SPEED;
 			}
 			// Product of two slow sines gives an irregular bob of at most 0.075 per frame.
 			vy += ROBOT_SPEED_Y_SCALAR * FMath.Sin (FrameCount * 0.015f) * FMath.Sin (FrameCount * 0.04f);
-			Velocity = new Vector2 (x, vy);
+			Velocity = new Vector2 (vx, vy);
 			if (MoveDelay <= 0)
 			{
 				Vector2 to = HoverArea - Position;

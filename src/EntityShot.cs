@@ -45,9 +45,9 @@ namespace LifeOfPixel
 			base.Tick( dt );
 			
 			EntityPlayer player = Game.Instance.Player;
-			Bounds2 ecBounds = CollisionBounds + Position;
-			Bounds2 manBounds = player.CollisionBounds + player.Position;
-			if( Game_TextureLibrary.DoBoundsOverlap( manBounds, ecBounds ) )
+			Bounds2 shotBounds = CollisionBounds + Position;
+			Bounds2 playerBounds = player.CollisionBounds + player.Position;
+			if( Game_TextureLibrary.DoBoundsOverlap( playerBounds, shotBounds ) )
 			{
 				// Damage is applied from the shot's position, then the shot is removed so it
 				// cannot hit again next frame.

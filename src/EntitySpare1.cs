@@ -74,7 +74,7 @@ namespace LifeOfPixel
 			GroundFriction = new Vector2(0.5f);
 			
 			Health = 5.0f;
-			MoveDelay = 1.0f;
+			MoveDelay = SPARE1_JUMP_DELAY;
 			HasSeenPlayer = true;
 			
 			MoveDirection = 0;
@@ -157,13 +157,12 @@ namespace LifeOfPixel
 			ChangeDirection = false;
 
 			// Probes ahead by direction times 36 and turns back if a ledge is found there.
-			if (DetectEdgeCollision(MoveDirection * (3.0f * SPARE1_JUMP_Y_SPEED)) == true)
+			if (DetectEdgeCollision(MoveDirection * (SPARE1_JUMP_X_SPEED * SPARE1_JUMP_Y_SPEED)) == true)
 			{
 				MoveDirection = -MoveDirection;
 			}
 			 
-			// Horizontal speed 3 matches SPARE1_JUMP_X_SPEED, which is not itself used.
-			Velocity = new Vector2(MoveDirection * 3.0f, SPARE1_JUMP_Y_SPEED);
+			Velocity = new Vector2(MoveDirection * SPARE1_JUMP_X_SPEED, SPARE1_JUMP_Y_SPEED);
 		}
 	}
 }

@@ -158,13 +158,12 @@ namespace LifeOfPixel
 			ChangeDirection = false;
 
 			// Probes ahead by direction times 56 and turns back if a ledge is found there.
-			if (DetectEdgeCollision(MoveDirection * (4.0f * SPARE2_JUMP_Y_SPEED)) == true)
+			if (DetectEdgeCollision(MoveDirection * (SPARE2_JUMP_X_SPEED * SPARE2_JUMP_Y_SPEED)) == true)
 			{
 				MoveDirection = -MoveDirection;
 			}
 			 
-			// Horizontal speed 4 matches SPARE2_JUMP_X_SPEED, which is not itself used.
-			Velocity = new Vector2(MoveDirection * 4.0f, SPARE2_JUMP_Y_SPEED);
+			Velocity = new Vector2(MoveDirection * SPARE2_JUMP_X_SPEED, SPARE2_JUMP_Y_SPEED);
 		}
 	}
 }

@@ -42,7 +42,7 @@ namespace LifeOfPixel
 		public Vector2 mRetractPosition;
 		float mTimer;
 		float mRotation;
-		float mSpeed;
+		float mTimeScale;
 		public State mState;
 		
 		public override void OnExit()
@@ -60,7 +60,7 @@ namespace LifeOfPixel
 
 		public EntitySpikes (string filename, Vector2 position, float rotation, float speed) : base()
 		{
-			Sprite = (SpriteTile)mEntitySpriteList.Init(position, filename, 1, Game.Instance.ActorsL1AddQueue);
+			Sprite = mEntitySpriteList.Init(position, filename, 1, Game.Instance.ActorsL1AddQueue);
 			
 			IdleAnimation = new Support.AnimationAction(Sprite, 0, 1, 1, true);
 			
@@ -70,20 +70,20 @@ namespace LifeOfPixel
 
 			// Speed is stored inverted so timings scale as duration/speed; speed 2 makes the 3 s
 			// wait last 1.5 s.
-			mSpeed = speed == 0 ? 0 : 1/speed;
-			mTimer = SPIKES_WAIT_TIME * mSpeed;
+			mTimeScale = speed == 0 ? 0 : 1/speed;
+			mTimer = SPIKES_WAIT_TIME * mTimeScale;
 			mRotation = rotation;
 			mFirePosition = position;
 			// Retracted offset leaves 20% of the sprite height showing, rotated to match the
 			// spike's direction.
-			Vector2 deflated_bounds = new Vector2(0, CollisionBounds.Max.Y - CollisionBounds.Max.Y * SPIKES_RETRACT_SCALE);
-			mRetractPosition = position - (deflated_bounds.Rotate(rotation));
+			Vector2 retractOffset = new Vector2(0, CollisionBounds.Max.Y - CollisionBounds.Max.Y * SPIKES_RETRACT_SCALE);
+			mRetractPosition = position - (retractOffset.Rotate(rotation));
 			Tiled.RotateSprite(rotation, ref Sprite);
 			// Bounds are recomputed after rotation; the retract offset above uses the unrotated
 			// height.
 			CollisionBounds = GetCollisionBounds(Sprite);
 
-			if (mSpeed == 0)
+			if (mTimeScale == 0)
 			{
 				Position = mFirePosition;
 			}
@@ -99,9 +99,9 @@ namespace LifeOfPixel
 
 			base.Tick(dt);
 			
-			mTimer -= (float)dt;
+			mTimer -= dt;
 			bool do_collision = false;
-			if (mSpeed == 0)
+			if (mTimeScale == 0)
 			{
 				Position = mFirePosition;
 				do_collision = true;
@@ -113,7 +113,7 @@ namespace LifeOfPixel
 				case State.Waiting:
 					if (mTimer < 0)
 					{
-						mTimer = SPIKES_FIRE_TIME * mSpeed;
+						mTimer = SPIKES_FIRE_TIME * mTimeScale;
 						mState = State.Fire;
 					}
 					break;
@@ -122,21 +122,21 @@ namespace LifeOfPixel
 					if (mTimer < 0)
 					{
 						Position = mFirePosition;
-						mTimer = SPIKES_AFTER_FIRE_TIME * mSpeed;
+						mTimer = SPIKES_AFTER_FIRE_TIME * mTimeScale;
 						mState = State.AfterFireWait;
 					}
 					else
 					{
 						// Slides from retracted to fired as the timer falls; at 0.05 s left of 0.1
 						// it is halfway out.
-						Position = mRetractPosition.Lerp (mFirePosition, 1 - mTimer / (SPIKES_FIRE_TIME * mSpeed));
+						Position = mRetractPosition.Lerp (mFirePosition, 1 - mTimer / (SPIKES_FIRE_TIME * mTimeScale));
 					}
 					break;
 				case State.AfterFireWait:
 					do_collision = true;
 					if (mTimer < 0)
 					{
-						mTimer = SPIKES_RETRACT_TIME * mSpeed;
+						mTimer = SPIKES_RETRACT_TIME * mTimeScale;
 						mState = State.Retract;
 					}
 					break;
@@ -145,12 +145,12 @@ namespace LifeOfPixel
 					if (mTimer < 0)
 					{
 						Position = mRetractPosition;
-						mTimer = SPIKES_WAIT_TIME * mSpeed;
+						mTimer = SPIKES_WAIT_TIME * mTimeScale;
 						mState = State.Waiting;
 					}
 					else
 					{
-						float inter = 1 - mTimer / (SPIKES_RETRACT_TIME * mSpeed);
+						float inter = 1 - mTimer / (SPIKES_RETRACT_TIME * mTimeScale);
 						Position = mFirePosition.Lerp(mRetractPosition, inter);
 						// Deadly only during the first half of the retract slide.
 						do_collision = inter < SPIKES_NOT_DEADLY_DURING_RETRACT_THRESHOLD;
@@ -176,7 +176,7 @@ namespace LifeOfPixel
 						// up or down
 						player_bounds.Min.X += player_bounds.Max.X * 0.35f;
 						player_bounds.Max.X -= player_bounds.Max.X * 0.35f;
-						if (mState == State.Retract || mSpeed == 0)
+						if (mState == State.Retract || mTimeScale == 0)
 						{
 							player_bounds.Min.Y -= player_bounds.Max.Y * 0.25f;
 							player_bounds.Max.Y += player_bounds.Max.Y * 0.25f;
@@ -185,7 +185,7 @@ namespace LifeOfPixel
 					else
 					{
 						// left or right
-						if (mState == State.Retract || mSpeed == 0)
+						if (mState == State.Retract || mTimeScale == 0)
 						{
 							player_bounds.Min.X -= player_bounds.Max.X * 0.25f;
 							player_bounds.Max.X += player_bounds.Max.X * 0.25f;

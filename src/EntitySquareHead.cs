@@ -34,7 +34,7 @@ namespace LifeOfPixel
 
 		public EntitySquareHead (string filename, int numFrames, float animSpeed) : base()
 		{
-			Sprite = (SpriteTile)Support.Game_TextureLibrary.TiledSpriteFromFile(filename, numFrames, 1);
+			Sprite = Support.Game_TextureLibrary.TiledSpriteFromFile(filename, numFrames, 1);
 			
 			IdleAnimation = new Support.AnimationAction(Sprite, 0, numFrames, animSpeed, true);
 			
@@ -68,7 +68,7 @@ namespace LifeOfPixel
 
 			base.Tick(dt);
 			
-			MoveTime -= (float)dt;
+			MoveTime -= dt;
 
 			// First tick only: initial facing toward the player; zero if none or level.
 			if (MoveDirection == 0 )

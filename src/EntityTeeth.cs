@@ -29,7 +29,7 @@ namespace LifeOfPixel
 
 		public EntityTeeth (string filename, int numFrames, float animSpeed) : base()
 		{
-			Sprite = (SpriteTile)Support.Game_TextureLibrary.TiledSpriteFromFile(filename, numFrames, 1);
+			Sprite = Support.Game_TextureLibrary.TiledSpriteFromFile(filename, numFrames, 1);
 			
 			IdleAnimation = new Support.AnimationAction(Sprite, 0, numFrames, animSpeed, true);
 			
@@ -80,7 +80,7 @@ namespace LifeOfPixel
 				return;
 			}
 
-			MoveDelay -= (float)dt;
+			MoveDelay -= dt;
 
 			if (MoveDelay <= 0)
 			{
