@@ -62,39 +62,39 @@ namespace LifeOfPixel
 			
 			string buttonYesText = "YES";
 			string buttonNoText = "NO";
-			string text1 = "Are you sure?";
-			string text2 = "ALL PROGESS WILL BE LOST";
+			string areYouSureText = "Are you sure?";
+			string progressLostText = "ALL PROGESS WILL BE LOST";
 			
 			Vector2 buttonSize = Button1.TextureInfo.TextureSizef;
 			
 			BackgroundSprite.Position = -Constants.SCENE_VIEWPORT*0.5f;
 			
 			mAreYouSureLabel = new Label();
-			mAreYouSureLabel.Text = string.Format(text1);
+			mAreYouSureLabel.Text = string.Format(areYouSureText);
 			
 			mAreYouSureLabel.Position = Constants.SCENE_VIEWPORT*0.5f;
-			Font fontArial1 = new Font("/Application/assets/fonts/hoog0553.ttf", 72, FontStyle.Regular);
+			Font areYouSureFont = new Font("/Application/assets/fonts/hoog0553.ttf", 72, FontStyle.Regular);
 			
-			int w = fontArial1.GetTextWidth(text1);
+			int areYouSureWidth = areYouSureFont.GetTextWidth(areYouSureText);
 			
 			// Centre horizontally by subtracting half the measured text width, then lift 125 units
 			// above screen centre.
-			mAreYouSureLabel.Position = new Vector2(mAreYouSureLabel.Position.X - w*0.5f, mAreYouSureLabel.Position.Y + 125.0f);
+			mAreYouSureLabel.Position = new Vector2(mAreYouSureLabel.Position.X - areYouSureWidth*0.5f, mAreYouSureLabel.Position.Y + 125.0f);
 			
-			mAreYouSureLabel.FontMap = new FontMap(fontArial1, 512);
+			mAreYouSureLabel.FontMap = new FontMap(areYouSureFont, 512);
 			mAreYouSureLabel.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			
 			mAllProgressWillBeLostLabel = new Label();
-			mAllProgressWillBeLostLabel.Text = string.Format(text2);
+			mAllProgressWillBeLostLabel.Text = string.Format(progressLostText);
 			
 			mAllProgressWillBeLostLabel.Position = Constants.SCENE_VIEWPORT*0.5f;
-			Font fontArial2 = new Font("/Application/assets/fonts/hoog0553.ttf", 28, FontStyle.Regular);
+			Font progressLostFont = new Font("/Application/assets/fonts/hoog0553.ttf", 28, FontStyle.Regular);
 			
-			int w1 = fontArial2.GetTextWidth(text2);
+			int progressLostWidth = progressLostFont.GetTextWidth(progressLostText);
 			
-			mAllProgressWillBeLostLabel.Position = new Vector2(mAllProgressWillBeLostLabel.Position.X - w1*0.5f, mAllProgressWillBeLostLabel.Position.Y + 75.0f);
+			mAllProgressWillBeLostLabel.Position = new Vector2(mAllProgressWillBeLostLabel.Position.X - progressLostWidth*0.5f, mAllProgressWillBeLostLabel.Position.Y + 75.0f);
 			
-			mAllProgressWillBeLostLabel.FontMap = new FontMap(fontArial2, 512);
+			mAllProgressWillBeLostLabel.FontMap = new FontMap(progressLostFont, 512);
 			mAllProgressWillBeLostLabel.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			
 			Button1.Scale = new Vector2(1.0f);
@@ -102,16 +102,16 @@ namespace LifeOfPixel
 			
 			mYesText = new Label();
 			mYesText.Text = string.Format(buttonYesText);
-			Font fontArial = new Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
-			float wd = fontArial.GetTextWidth(mYesText.Text)*0.5f;
+			Font yesFont = new Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
+			float yesHalfWidth = yesFont.GetTextWidth(mYesText.Text)*0.5f;
 			// Caption centred on the button: offset by half the button size, minus half the text
 			// width, then 12 units down.
-			mYesText.Position = Button1.Position+buttonSize*0.5f + new Vector2(-wd,-12);
+			mYesText.Position = Button1.Position+buttonSize*0.5f + new Vector2(-yesHalfWidth,-12);
 			// Hit bounds use the unscaled texture size, so they stay valid only while the button
 			// scale is 1.
 			mButton1Bounds = new Bounds2(Button1.Position, Button1.Position+buttonSize);
 			
-			mYesText.FontMap = new FontMap(fontArial, 512);
+			mYesText.FontMap = new FontMap(yesFont, 512);
 			mYesText.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			
 			mYesShadowText = new Label();
@@ -127,12 +127,12 @@ namespace LifeOfPixel
 			
 			mNoText = new Label();
 			mNoText.Text = string.Format(buttonNoText);
-			Font fontArial3 = new Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
-			float wd1 = fontArial3.GetTextWidth(mNoText.Text)*0.5f;
-			mNoText.Position = Button2.Position+buttonSize*0.5f + new Vector2(-wd1,-12);
+			Font noFont = new Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
+			float noHalfWidth = noFont.GetTextWidth(mNoText.Text)*0.5f;
+			mNoText.Position = Button2.Position+buttonSize*0.5f + new Vector2(-noHalfWidth,-12);
 			mButton2Bounds = new Bounds2(Button2.Position, Button2.Position+buttonSize);
 			
-			mNoText.FontMap = new FontMap(fontArial3, 512);
+			mNoText.FontMap = new FontMap(noFont, 512);
 			mNoText.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			
 			mNoShadowText = new Label();

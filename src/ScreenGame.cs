@@ -74,11 +74,11 @@ namespace LifeOfPixel
                 m_Button = Support.Menu_TextureLibrary.TiledSpriteFromFile("/Application/assets/Replay.png", 1, 1);
                 m_ButtonSelect = Support.Menu_TextureLibrary.TiledSpriteFromFile("/Application/assets/ReplayOn.png", 1, 1);         
                 m_Button_Restart_Touched = false;
-                Vector2 theOffset = m_Button.TextureInfo.TextureSizef;
+                Vector2 theButtonSize = m_Button.TextureInfo.TextureSizef;
                 m_Button.Scale = new Vector2(1, 1);
                 Vector2 theHud_Position = Game.UI.mGame.InfoBarSprite.Position;
-                m_Button.Position = new Vector2(Constants.SCENE_VIEWPORT.X - (80 - theOffset.X), Constants.SCENE_VIEWPORT.Y - 80) + theHud_Position;
-                m_Restart_ButtonBounds = new Bounds2(m_Button.Position, m_Button.Position + theOffset);
+                m_Button.Position = new Vector2(Constants.SCENE_VIEWPORT.X - (80 - theButtonSize.X), Constants.SCENE_VIEWPORT.Y - 80) + theHud_Position;
+                m_Restart_ButtonBounds = new Bounds2(m_Button.Position, m_Button.Position + theButtonSize);
                 AddChild(m_Button);
             }
         }
@@ -154,8 +154,8 @@ namespace LifeOfPixel
         { 
             // The bar is repositioned every draw from the camera centre so it stays pinned to the
             // top-left of the view while the camera scrolls.
-            Camera2D l_Scene = (Camera2D)Director.Instance.CurrentScene.Camera;
-            InfoBarSprite.Position = new Vector2(l_Scene.Center.X - Constants.SCENE_VIEWPORT.X * 0.5f, l_Scene.Center.Y - Constants.SCENE_VIEWPORT.Y * 0.5f);
+            Camera2D l_Camera = (Camera2D)Director.Instance.CurrentScene.Camera;
+            InfoBarSprite.Position = new Vector2(l_Camera.Center.X - Constants.SCENE_VIEWPORT.X * 0.5f, l_Camera.Center.Y - Constants.SCENE_VIEWPORT.Y * 0.5f);
             
             // - - L E V E L   T E X T   H A N D L I N G
 
@@ -187,7 +187,7 @@ namespace LifeOfPixel
             {
                 // Counts specials already banked by progression plus those picked up in this
                 // level, against a fixed total of 64.
-                mNumSpecCollsLabel.Text = string.Format("{0}/{1}", ProgressionManager.Instance.GetTotalNumCollectibleObtained() + (EntityCollectible.mMaxSpecialCollectibles - EntityCollectible.mNumSpecialCollectibles), 64);
+                mNumSpecCollsLabel.Text = string.Format("{0}/{1}", ProgressionManager.Instance.GetTotalNumCollectibleObtained() + (EntityCollectible.mMaxSpecialCollectibles - EntityCollectible.mNumSpecialCollectibles), Constants.TOTAL_SPECIAL_COLLECTIBLES);
                 // Width is measured with a font of the same file and size as the label's, so the
                 // text can be right-aligned against the bar edge.
                 mSpecCollTextOffset = mCalculationFont.GetTextWidth(mNumSpecCollsLabel.Text);
@@ -198,13 +198,13 @@ namespace LifeOfPixel
 
             if (m_Button != null)
             {
-                Vector2 theOffset = m_Button.TextureInfo.TextureSizef;
+                Vector2 theButtonSize = m_Button.TextureInfo.TextureSizef;
                 Vector2 theHud_Position = Game.UI.mGame.InfoBarSprite.Position;
                 // The button is re-placed each draw relative to the bar, so these offsets (70, 40)
                 // are the ones in effect after the first frame; the bounds are rebuilt so touch
                 // testing follows the button.
-                m_Button.Position = new Vector2(Constants.SCENE_VIEWPORT.X - (70 - theOffset.X), Constants.SCENE_VIEWPORT.Y - 40) + theHud_Position;
-                m_Restart_ButtonBounds = new Bounds2(m_Button.Position, m_Button.Position + theOffset);
+                m_Button.Position = new Vector2(Constants.SCENE_VIEWPORT.X - (70 - theButtonSize.X), Constants.SCENE_VIEWPORT.Y - 40) + theHud_Position;
+                m_Restart_ButtonBounds = new Bounds2(m_Button.Position, m_Button.Position + theButtonSize);
             }
         }
 

@@ -220,16 +220,16 @@ namespace LifeOfPixel
                 mShowingIntro = false;
             }
             
-            string fileName = Constants.LEVELS_PATH + Game.GetCurrentLevelPath() + "/" + filename + ".txt";
+            string filePath = Constants.LEVELS_PATH + Game.GetCurrentLevelPath() + "/" + filename + ".txt";
             
             List<string> lines = new List<string>();
             mTextLabel = new List<Label>();
             mTextShadowLabel = new List<Label>();
             // A missing text file yields an empty line list, so the screen shows no text rather
             // than failing.
-            if( File.Exists( fileName ) )
+            if( File.Exists( filePath ) )
             {
-                using( StreamReader infile = new StreamReader( fileName ) )
+                using( StreamReader infile = new StreamReader( filePath ) )
                 {
                     string line;
                     while( ( line = infile.ReadLine() ) != null )
@@ -283,7 +283,7 @@ namespace LifeOfPixel
                     Label text = new Label();
                     // The file's y counts down from the top while labels count up from the bottom,
                     // so it is flipped; with viewport height 544, y 100 gives 444.
-                    text.Position = new Vector2( (float)x, (float)( (int)Constants.SCENE_VIEWPORT.Y - y ) );
+                    text.Position = new Vector2( x, (int)Constants.SCENE_VIEWPORT.Y - y );
                     text.Text = values[6];
                     text.FontMap = FontMap;
                     text.Color = color;

@@ -77,7 +77,7 @@ namespace LifeOfPixel
         
             mPercentCompleteLabel = new Label();
             Font calcFont3 = new Font("/Application/assets/fonts/hoog0553.ttf", 96, FontStyle.Regular);
-            float percColl = ProgressionManager.Instance.GetTotalNumCollectibleObtained() / 64f;
+            float percColl = ProgressionManager.Instance.GetTotalNumCollectibleObtained() / (float)Constants.TOTAL_SPECIAL_COLLECTIBLES;
             float percLevel = ProgressionManager.Instance.GetTotalNumLevelsPassed() / ((float)Constants.LEVEL_FLOW.Length);
             // Completion is 75% levels passed and 25% of the 64 specials; the small addend offsets
             // float error before truncation. E.g. half the levels and 32 specials gives

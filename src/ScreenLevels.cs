@@ -135,33 +135,33 @@ namespace LifeOfPixel
                 Label best_time_text = new Label();
                 Font best_time_font = new Font("/Application/assets/fonts/hoog0553.ttf", 28, FontStyle.Regular);
                 TimeSpan t = TimeSpan.FromSeconds(best_time);
-                string answer;
+                string best_time_string;
                 // Hours are shown only when present: 75 s gives "01:15" and 3725 s gives
                 // "01:02:05". Fractional seconds are dropped.
                 if (t.Hours > 0)
                 {
-                    answer = string.Format("{0:D2}:{1:D2}:{2:D2}",
+                    best_time_string = string.Format("{0:D2}:{1:D2}:{2:D2}",
                         t.Hours,
                         t.Minutes,
                         t.Seconds);
                 }
                 else
                 {
-                    answer = string.Format("{0:D2}:{1:D2}",
+                    best_time_string = string.Format("{0:D2}:{1:D2}",
                         t.Minutes,
                         t.Seconds);
                 }
 
-                best_time_text.Text = answer;
-                float certificate_text_horizontal_off = best_time_font.GetTextWidth(best_time_text.Text);
+                best_time_text.Text = best_time_string;
+                float best_time_text_width = best_time_font.GetTextWidth(best_time_text.Text);
                 best_time_text.FontMap = new FontMap(best_time_font, 512);
                 // Point10 is the bottom-right corner of the thumbnail, so the time is
                 // right-aligned with an 8-pixel margin.
-                best_time_text.Position = mButtonBounds[levelNum].Point10 - new Vector2(certificate_text_horizontal_off + 8.0f, 0.0f);
+                best_time_text.Position = mButtonBounds[levelNum].Point10 - new Vector2(best_time_text_width + 8.0f, 0.0f);
                 best_time_text.Color = new Vector4(0.8f, 0.8f, 0.8f, 1.0f);
                 
                 Label best_time_shadow_text = new Label();
-                best_time_shadow_text.Text = answer;
+                best_time_shadow_text.Text = best_time_string;
                 best_time_shadow_text.Position = best_time_text.Position + new Vector2(3, -3);
                 best_time_shadow_text.FontMap = new FontMap(new Font("/Application/assets/fonts/hoog0553.ttf", 28, FontStyle.Regular), 512);
                 best_time_shadow_text.Color = new Vector4(0f, 0f, 0f, 1f);
@@ -186,9 +186,9 @@ namespace LifeOfPixel
             mLevelInfoText.Text = string.Format(levelInfoText);
             mLevelInfoText.Position = Constants.SCENE_VIEWPORT * 0.5f;
             Font level_info_font = new Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
-            int screen_centered_text = level_info_font.GetTextWidth(levelInfoText);
+            int level_info_text_width = level_info_font.GetTextWidth(levelInfoText);
             // Centres the caption horizontally and places it 225 pixels above the screen centre.
-            mLevelInfoText.Position = new Vector2(mLevelInfoText.Position.X - (float)screen_centered_text * 0.5f, mLevelInfoText.Position.Y + 225f);
+            mLevelInfoText.Position = new Vector2(mLevelInfoText.Position.X - level_info_text_width * 0.5f, mLevelInfoText.Position.Y + 225f);
             mLevelInfoText.FontMap = new FontMap(level_info_font, 512);
             mLevelInfoText.Color = new Vector4(1.0f, 1.0f, 1.0f, 1.0f);
             mLevelInfoShadowText = new Label();

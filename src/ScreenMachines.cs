@@ -146,19 +146,19 @@ namespace LifeOfPixel
             
             // Sized by the number of names in the Machines enum, so adding an enum entry grows
             // every per-machine array.
-            mButtonTouched = new bool[(int)Enum.GetNames(typeof(Machines)).Length];
-            mButtonBounds = new Bounds2[(int)Enum.GetNames(typeof(Machines)).Length];
+            mButtonTouched = new bool[Enum.GetNames(typeof(Machines)).Length];
+            mButtonBounds = new Bounds2[Enum.GetNames(typeof(Machines)).Length];
             
             QButton = Menu_TextureLibrary.SpriteFromFile(QThumbPath);
             
-            Button = new SpriteTile[(int)Enum.GetNames(typeof(Machines)).Length];
-            m_ButtonAnimation = new AnimationAction[(int)Enum.GetNames(typeof(Machines)).Length];
-            LoadedButton = new SpriteTile[(int)Enum.GetNames(typeof(Machines)).Length];
+            Button = new SpriteTile[Enum.GetNames(typeof(Machines)).Length];
+            m_ButtonAnimation = new AnimationAction[Enum.GetNames(typeof(Machines)).Length];
+            LoadedButton = new SpriteTile[Enum.GetNames(typeof(Machines)).Length];
 			
 			//Setup the buttons!
             int i;
             // Loads thumbnails for every enum entry except the last one.
-            for(i = 0; i < (int)(Enum.GetNames(typeof(Machines)).Length-1); i++)
+            for(i = 0; i < Enum.GetNames(typeof(Machines)).Length-1; i++)
             {
                 LoadedButton[i] = Menu_TextureLibrary.TiledSpriteFromFile(MachinesIconPath[i], MachineIconCount[i], 1);
             }
@@ -197,8 +197,8 @@ namespace LifeOfPixel
         private void SetupButton(Machines machine, Vector2 position)
         {
             // Unlocked machines show their own thumbnail at full alpha.
-            bool machineIsVisible = ProgressionManager.Instance.GetMachineUnlocked(machine);
-            if(machineIsVisible == true)
+            bool machineUnlocked = ProgressionManager.Instance.GetMachineUnlocked(machine);
+            if(machineUnlocked == true)
             {
                 Button[(int)machine] = LoadedButton[(int)machine];
             }
@@ -224,7 +224,7 @@ namespace LifeOfPixel
             Button[(int)machine].Scale = new Vector2(1.0f,1.0f);
             Button[(int)machine].Position = position;
 
-            if(machineIsVisible == true)
+            if(machineUnlocked == true)
             {
                 Button[(int)machine].Color = cUNSELECTED_COLOUR;
             }
@@ -253,7 +253,7 @@ namespace LifeOfPixel
             int width = lSmallFont.GetTextWidth(machineInfoText);
             // The caption is centred horizontally on the viewport by subtracting half its measured
             // width, and raised 225 units above the centre.
-            mMachineInfoText.Position = new Vector2(mMachineInfoText.Position.X - ((float)width*0.5f), mMachineInfoText.Position.Y+225); 
+            mMachineInfoText.Position = new Vector2(mMachineInfoText.Position.X - (width*0.5f), mMachineInfoText.Position.Y+225); 
             mMachineInfoText.FontMap = new FontMap(lSmallFont, 512);
             mMachineInfoText.Color = new Vector4(1.0f, 1.0f, 1.0f, 1.0f);
             
@@ -285,27 +285,26 @@ namespace LifeOfPixel
             // offset stops float error from truncating, for example, 49.99999 down to 49. Example:
             // all levels passed and 32 of 64 collectibles gives (0.75 + 0.125 + 0.00999) × 100 =
             // 88.499, shown as 88%.
-            float sceneCollCount = ((float)ProgressionManager.Instance.GetTotalNumCollectibleObtained())/64.0f;
-            float sceneLevelCount = ((float)ProgressionManager.Instance.GetTotalNumLevelsPassed())/((float)Constants.LEVEL_FLOW.Length);
-            int percentComplete = (int)((sceneLevelCount*0.75f + sceneCollCount*0.25f + 0.00999f)*100) ;
+            float collFraction = ((float)ProgressionManager.Instance.GetTotalNumCollectibleObtained())/Constants.TOTAL_SPECIAL_COLLECTIBLES;
+            float levelFraction = ((float)ProgressionManager.Instance.GetTotalNumLevelsPassed())/((float)Constants.LEVEL_FLOW.Length);
+            int percentComplete = (int)((levelFraction*0.75f + collFraction*0.25f + 0.00999f)*100) ;
             mPercentCompleteLabel.Text = string.Format("{0}%",  percentComplete); 
             mPercentCompleteLabel.FontMap = new FontMap(lLargeFont, 512);
             mPercentCompleteLabel.Position = new Vector2(58, 32); 
             mPercentCompleteLabel.Color = new Vector4(1.0f, 1.0f, 1.0f, 1.0f);
             
             mNumSpecCollsLabel = new Label();
-            Font lXLargeFont = new Font("/Application/assets/fonts/hoog0553.ttf" , 48, FontStyle.Regular);
-            mNumSpecCollsLabel.Text = string.Format("{0}/{1}",  ProgressionManager.Instance.GetTotalNumCollectibleObtained(), 64);
-            float width = lXLargeFont.GetTextWidth(mNumSpecCollsLabel.Text);
-            mNumSpecCollsLabel.FontMap = new FontMap(lXLargeFont, 512);
+            Font lMediumFont = new Font("/Application/assets/fonts/hoog0553.ttf" , 48, FontStyle.Regular);
+            mNumSpecCollsLabel.Text = string.Format("{0}/{1}",  ProgressionManager.Instance.GetTotalNumCollectibleObtained(), Constants.TOTAL_SPECIAL_COLLECTIBLES);
+            float width = lMediumFont.GetTextWidth(mNumSpecCollsLabel.Text);
+            mNumSpecCollsLabel.FontMap = new FontMap(lMediumFont, 512);
             // Right-aligned so the text ends at x = 900 whatever its width.
-            mNumSpecCollsLabel.Position = new Vector2((float)900-width, 35); 
+            mNumSpecCollsLabel.Position = new Vector2(900-width, 35); 
             mNumSpecCollsLabel.Color = new Vector4(1.0f, 1.0f, 1.0f, 1.0f);
             
             mCompletedLabel = new Label();
             Font lSmallFont = new Font("/Application/assets/fonts/hoog0553.ttf" , 32, FontStyle.Regular);
             mCompletedLabel.Text = string.Format("Completed");
-            float widthSubtitle = lSmallFont.GetTextWidth(mCompletedLabel.Text);
             mCompletedLabel.FontMap = new FontMap(lSmallFont, 512);
             // Placed 20 units below the percentage.
             mCompletedLabel.Position = mPercentCompleteLabel.Position + new Vector2(0, -20); 
@@ -345,7 +344,7 @@ namespace LifeOfPixel
             
             // Clears touch state so a finger still down from the previous screen does not count as
             // a selection on entry.
-            for(int i = 0; i < (int)Enum.GetNames(typeof(Machines)).Length-1; i++) 
+            for(int i = 0; i < Enum.GetNames(typeof(Machines)).Length-1; i++) 
             {
                 mButtonTouched[i] = false;
             }
@@ -354,7 +353,7 @@ namespace LifeOfPixel
             // Add sprites to the node
             base.AddChild(MenuBackground);
             base.AddChild(BackButton);
-            for(int i = 0; i < (int)Enum.GetNames(typeof(Machines)).Length-1; i++)
+            for(int i = 0; i < Enum.GetNames(typeof(Machines)).Length-1; i++)
             {
                 base.AddChild(Button[i]);
             }
@@ -379,7 +378,7 @@ namespace LifeOfPixel
                 // question-mark buttons are ignored. The flags are only rewritten while a touch
                 // exists. On the frame the finger lifts they keep their last values, which is what
                 // lets a release be detected below.
-                for(int i = 0; i < (int)Enum.GetNames(typeof(Machines)).Length-1; i++) 
+                for(int i = 0; i < Enum.GetNames(typeof(Machines)).Length-1; i++) 
                 {
                     mButtonTouched[i] = false;   
                     if(mButtonBounds[i].IsInside(lTouchPos) && ProgressionManager.Instance.GetMachineUnlocked((Machines)i) == true) 
@@ -395,13 +394,13 @@ namespace LifeOfPixel
             }    				
 			
             bool buttonTouched = false;			
-		    for(int i = 0; i < (int)Enum.GetNames(typeof(Machines)).Length-1; i++)   
+		    for(int i = 0; i < Enum.GetNames(typeof(Machines)).Length-1; i++)   
             {          
                 if(mButtonTouched[i] == true)
                 {
                     // Every button is reset to its normal or locked colour before the touched one
                     // is highlighted, so only one appears selected.
-                    for(int j = 0; j < (int)Enum.GetNames(typeof(Machines)).Length-1; j++)
+                    for(int j = 0; j < Enum.GetNames(typeof(Machines)).Length-1; j++)
                     {
                         if(ProgressionManager.Instance.GetMachineUnlocked((Machines)j) == true)
                         {
@@ -433,7 +432,7 @@ namespace LifeOfPixel
             bool startPressed = buttonTouched == true && currTouchFound == false; 
             if(startPressed == true)
             {
-                for(int i = 0; i < (int)Enum.GetNames(typeof(Machines)).Length-1; i++)   
+                for(int i = 0; i < Enum.GetNames(typeof(Machines)).Length-1; i++)   
                 {                      
                     if(mButtonTouched[i] == true)
                     {
@@ -493,7 +492,7 @@ namespace LifeOfPixel
             RemoveChild(MenuBackground, true);
             RemoveChild(SelectBar, true);
             RemoveChild(BackButton, true);
-            for(int i = 0; i < (int)Enum.GetNames(typeof(Machines)).Length-1; i++)
+            for(int i = 0; i < Enum.GetNames(typeof(Machines)).Length-1; i++)
             {
                 RemoveChild(Button[i], true);
             }

@@ -66,11 +66,11 @@ namespace LifeOfPixel
 			
 			mButton1Text.Text = (string.Format("New game"));
 			
-			float textmultiplier = UI.FontR32.GetTextWidth(mButton1Text.Text) * 0.5f;
+			float halfTextWidth = UI.FontR32.GetTextWidth(mButton1Text.Text) * 0.5f;
 			
 			// Centres the label on the button: half the button size, minus half the text width,
 			// with -12 lowering it vertically.
-			mButton1Text.Position = (Button1.Position + (buttonSize * 0.5f) + new Vector2(-textmultiplier, -12));
+			mButton1Text.Position = (Button1.Position + (buttonSize * 0.5f) + new Vector2(-halfTextWidth, -12));
 			
 			mButton1Bounds = new Bounds2(Button1.Position, Button1.Position + buttonSize);
 			
@@ -94,14 +94,14 @@ namespace LifeOfPixel
 			mButton2Text = new Label();
 			
 			mButton2Text.Text = (string.Format("Resume Game"));
-			Sce.PlayStation.Core.Imaging.Font mFont32 = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, Sce.PlayStation.Core.Imaging.FontStyle.Regular);
-			textmultiplier = mFont32.GetTextWidth(mButton2Text.Text) * 0.5f;
+			Sce.PlayStation.Core.Imaging.Font resumeFont = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, Sce.PlayStation.Core.Imaging.FontStyle.Regular);
+			halfTextWidth = resumeFont.GetTextWidth(mButton2Text.Text) * 0.5f;
 			
-			mButton2Text.Position = (Button2.Position + (buttonSize * 0.5f) + new Vector2(-textmultiplier, -12));
+			mButton2Text.Position = (Button2.Position + (buttonSize * 0.5f) + new Vector2(-halfTextWidth, -12));
 			
 			mButton2Bounds = new Bounds2(Button2.Position, Button2.Position + buttonSize);
 			
-			mButton2Text.FontMap = new FontMap(mFont32, 512);
+			mButton2Text.FontMap = new FontMap(resumeFont, 512);
 			mButton2Text.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			
 			mButton2ShadowText = new Label();
@@ -119,14 +119,14 @@ namespace LifeOfPixel
 			mButton3Text = new Label();
 			
 			mButton3Text.Text = (string.Format("Credits"));
-			Sce.PlayStation.Core.Imaging.Font mFont322 = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, Sce.PlayStation.Core.Imaging.FontStyle.Regular);
-			textmultiplier = mFont322.GetTextWidth(mButton3Text.Text) * 0.5f;
+			Sce.PlayStation.Core.Imaging.Font creditsFont = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, Sce.PlayStation.Core.Imaging.FontStyle.Regular);
+			halfTextWidth = creditsFont.GetTextWidth(mButton3Text.Text) * 0.5f;
 			
-			mButton3Text.Position = (Button3.Position + (buttonSize * 0.5f) + new Vector2(-textmultiplier, -12));
+			mButton3Text.Position = (Button3.Position + (buttonSize * 0.5f) + new Vector2(-halfTextWidth, -12));
 			
 			mButton3Bounds = new Bounds2(Button3.Position, Button3.Position + buttonSize);
 			
-			mButton3Text.FontMap = new FontMap(mFont322, 512);
+			mButton3Text.FontMap = new FontMap(creditsFont, 512);
 			mButton3Text.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			
 			mButton3ShadowText = new Label();
@@ -207,7 +207,7 @@ namespace LifeOfPixel
 		
 		public void UpdateMainMenuScreen()
 		{
-			bool wasCircleTapped = PlayerInput.CrossButton();
+			bool wasCrossTapped = PlayerInput.CrossButton();
 			bool wasSquareTapped = PlayerInput.SquareButton();
 			
 			m_menuScrollPos.X -= 1;
@@ -269,7 +269,7 @@ namespace LifeOfPixel
 				ButtonSelect.Position = Button1.Position;
 				
 			}
-			else if(mButton2Touched || wasCircleTapped)
+			else if(mButton2Touched || wasCrossTapped)
 			{
 				if(!ProgressionManager.Instance.mIsNewGame)
 				{
@@ -300,9 +300,8 @@ namespace LifeOfPixel
 			}
 			
 			
-			// Cross (held in the circle-named flag) or square act immediately, without waiting for
-			// a touch release.
-			bool skipToButtons = wasCircleTapped ? true : wasSquareTapped;
+			// Cross or square act immediately, without waiting for a touch release.
+			bool skipToButtons = wasCrossTapped ? true : wasSquareTapped;
 			
 			// A button fires on release: the touched flags persist from the last frame a finger
 			// was down, so this is true only on the first frame after lifting inside a button.
@@ -336,7 +335,7 @@ namespace LifeOfPixel
 						Support.MusicSystem.Instance.Stop("game_title_screen.mp3");
 					}
 				}
-				else if(mButton3Touched && !wasCircleTapped)
+				else if(mButton3Touched && !wasCrossTapped)
 				{
 					Game.UI.GotoCreditsScreen();
 					Support.SoundSystem.Instance.Play("game_press_start.wav");

@@ -36,9 +36,9 @@ namespace LifeOfPixel
                 m_ButtonSelect = selectsprite;
                 m_ButtonText = ButtonText;
                 m_ButtonShadowText = ButtonShadowText;
-                Vector2 textsize;
-                textsize = sprite.TextureInfo.TextureSizef;
-                m_ButtonBounds = new Bounds2(sprite.Position, sprite.Position + textsize);
+                Vector2 textureSize;
+                textureSize = sprite.TextureInfo.TextureSizef;
+                m_ButtonBounds = new Bounds2(sprite.Position, sprite.Position + textureSize);
             }
 
             public bool IsInside(Vector2 touchPos)

@@ -64,8 +64,8 @@ namespace LifeOfPixel
 			
 			DoPause();
 			
-			string menuText1 = "CONTINUE";
-			string menuText2 = "QUIT";
+			string continueText = "CONTINUE";
+			string quitText = "QUIT";
 			
 			float width = Constants.SCENE_VIEWPORT.X;
 			
@@ -84,15 +84,15 @@ namespace LifeOfPixel
 			Button1.Position = new Vector2(width * 0.5f - buttonSize.X * 0.5f + 2.0f, 260.0f) + infoBarPos;
 			// Button 1 text
 			mContinueGameText = new Label();
-			mContinueGameText.Text = String.Format(menuText1);
-			Font f1Font = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
-			float size1 = f1Font.GetTextWidth( mContinueGameText.Text ) * 0.5f;
+			mContinueGameText.Text = String.Format(continueText);
+			Font continueFont = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
+			float continueHalfWidth = continueFont.GetTextWidth( mContinueGameText.Text ) * 0.5f;
 			// Centres the label on the button: half the text width to the left of the button
 			// centre, 12 down to roughly centre the 32-size glyphs vertically.
-			mContinueGameText.Position = Button1.Position + buttonSize * 0.5f + new Vector2(-size1, -12);
+			mContinueGameText.Position = Button1.Position + buttonSize * 0.5f + new Vector2(-continueHalfWidth, -12);
 			mButton1Bounds = new Bounds2(Button1.Position, Button1.Position + buttonSize);
 			
-			mContinueGameText.FontMap = new FontMap(f1Font, 512);
+			mContinueGameText.FontMap = new FontMap(continueFont, 512);
 			
 			mContinueGameText.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			
@@ -110,13 +110,13 @@ namespace LifeOfPixel
 			Button2.Position = new Vector2(width * 0.5f - buttonSize.X * 0.5f + 2.0f, 180.0f) + infoBarPos;
 			// Button 2 text 
 			mQuitText = new Label();
-			mQuitText.Text = String.Format(menuText2);
-			Font f2Font = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
-			float size2 = f2Font.GetTextWidth(mQuitText.Text) * 0.5f;
-			mQuitText.Position = Button2.Position + buttonSize * 0.5f + new Vector2(-size2, -12);
+			mQuitText.Text = String.Format(quitText);
+			Font quitFont = new Sce.PlayStation.Core.Imaging.Font("/Application/assets/fonts/hoog0553.ttf", 32, FontStyle.Regular);
+			float quitHalfWidth = quitFont.GetTextWidth(mQuitText.Text) * 0.5f;
+			mQuitText.Position = Button2.Position + buttonSize * 0.5f + new Vector2(-quitHalfWidth, -12);
 			mButton2Bounds = new Bounds2(Button2.Position, Button2.Position + buttonSize);
 			
-			mQuitText.FontMap = new FontMap(f2Font, 512);
+			mQuitText.FontMap = new FontMap(quitFont, 512);
 			
 			mQuitText.Color = new Vector4(1.0f,1.0f,1.0f,1.0f);
 			

@@ -187,11 +187,11 @@ namespace LifeOfPixel
 			// Each channel runs 0.6 to 1.0 on a sine with a 255-frame period; the other two are
 			// offset by 0x55 and 0xaa, about a third and two thirds of a cycle, so the tint cycles
 			// through hues.
-			float textBrightness = 0.6f + 0.40f * (Sce.PlayStation.Core.FMath.Sin(mFrameCount % 255 / 255.0f * FMath.PI * 2.0f) + 1.0f) * 0.5f;
-			float clownBrightness = 0.6f + 0.40f * (Sce.PlayStation.Core.FMath.Sin((mFrameCount + 0x55)% 255 / 255.0f * FMath.PI * 2.0f) + 1.0f) * 0.5f;
-			float barBrightness = 0.6f + 0.40f *  (Sce.PlayStation.Core.FMath.Sin((mFrameCount + 0xaa)% 255 / 255.0f * FMath.PI * 2.0f) + 1.0f) * 0.5f;
+			float redBrightness = 0.6f + 0.40f * (Sce.PlayStation.Core.FMath.Sin(mFrameCount % 255 / 255.0f * FMath.PI * 2.0f) + 1.0f) * 0.5f;
+			float greenBrightness = 0.6f + 0.40f * (Sce.PlayStation.Core.FMath.Sin((mFrameCount + 0x55)% 255 / 255.0f * FMath.PI * 2.0f) + 1.0f) * 0.5f;
+			float blueBrightness = 0.6f + 0.40f *  (Sce.PlayStation.Core.FMath.Sin((mFrameCount + 0xaa)% 255 / 255.0f * FMath.PI * 2.0f) + 1.0f) * 0.5f;
 			
-			TitleBackground.Color = new Sce.PlayStation.Core.Vector4(textBrightness, clownBrightness, barBrightness, 1.0f);
+			TitleBackground.Color = new Sce.PlayStation.Core.Vector4(redBrightness, greenBrightness, blueBrightness, 1.0f);
 			
 			 
 			// Either constant set makes the screen leave on its first update without waiting for

@@ -42,16 +42,14 @@ namespace LifeOfPixel
             this.mUnlockedLabel.Position = Constants.SCENE_VIEWPORT * 0.5f;
 
             Font tempFont = new Font("/Application/assets/fonts/hoog0553.ttf", 48, FontStyle.Regular);
-            int width = tempFont.GetTextWidth(this.mUnlockedLabel.Text);
+            int width;
             CharMetrics[] metrics = tempFont.GetTextMetrics(this.mUnlockedLabel.Text);
             int i;
             float fullhz = 0;
-            float fulltext = 0;
 
             for (i = 0; i < metrics.Length; i++)
             {
                 fullhz += metrics[i].HorizontalAdvance;
-                fulltext += metrics[i].Width;
             }
             // Width comes from summed advances, not GetTextWidth, and is widened by 4% for
             // centring; e.g. advances totalling 500 give width 520, so the label starts 260 left
@@ -73,12 +71,12 @@ namespace LifeOfPixel
 
             this.MachineSprite = Support.Menu_TextureLibrary.SpriteFromFile(Game.UI.mMachines.MachinesPath[Game.UI.mLevelComplete.mNewMachineUnlocked]);
             this.MachineSprite.Scale = new Vector2(1, 1);
-            Vector2 textsize;
-            textsize = this.MachineSprite.TextureInfo.TextureSizef;
+            Vector2 textureSize;
+            textureSize = this.MachineSprite.TextureInfo.TextureSizef;
             this.MachineSprite.Position = Constants.SCENE_VIEWPORT * 0.5f;
             // Centres the picture horizontally, shifted 4 right, and lowers it 125 below the
             // message anchor.
-            this.MachineSprite.Position = new Vector2(this.MachineSprite.Position.X - textsize.X * 0.5f + 4, this.MachineSprite.Position.Y - 125);
+            this.MachineSprite.Position = new Vector2(this.MachineSprite.Position.X - textureSize.X * 0.5f + 4, this.MachineSprite.Position.Y - 125);
 
             #endregion              // Create Labels containing the unlocked message with drop shadow..
         }
