@@ -143,16 +143,16 @@ public class ILXPAD_Vita : ILXPAD
 		RStick.X = input.AnalogRightX;
 		RStick.Y = input.AnalogRightY;
 		
-		uint pb1 = (uint)input.Buttons;
+		uint current = (uint)input.Buttons;
 		// Pressed now and not before, e.g. last 0b0101, now 0b0110 gives New 0b0010 and Repeat
 		// 0b0100.
-		uint pb2 = pb1 & (~buttons);
-		uint pb3 = pb1 & buttons;
+		uint pressed = current & (~buttons);
+		uint held = current & buttons;
 		// Must be stored after both masks are taken from the previous value.
-		buttons = pb1;
-		Cur.decodeVita(pb1);
-		New.decodeVita(pb2);
-		Repeat.decodeVita(pb3);
+		buttons = current;
+		Cur.decodeVita(current);
+		New.decodeVita(pressed);
+		Repeat.decodeVita(held);
 	}
 }
 
@@ -195,13 +195,13 @@ public class ILXPAD_Net : ILXPAD
 		LStick.Y = BitConverter.ToSingle(ibuf, 8);
 		RStick.X = BitConverter.ToSingle(ibuf, 12);
 		RStick.Y = BitConverter.ToSingle(ibuf, 16);
-		uint pb1 = BitConverter.ToUInt32(ibuf, 20);
-		uint pb2 = pb1 & (~buttons);
-		uint pb3 = pb1 & buttons;
-		buttons = pb1;
-		Cur.decodeNet(pb1);
-		New.decodeNet(pb2);
-		Repeat.decodeNet(pb3);
+		uint current = BitConverter.ToUInt32(ibuf, 20);
+		uint pressed = current & (~buttons);
+		uint held = current & buttons;
+		buttons = current;
+		Cur.decodeNet(current);
+		New.decodeNet(pressed);
+		Repeat.decodeNet(held);
 	}
 
 	public override void start()

@@ -149,7 +149,7 @@ namespace LifeOfPixel
             }
 
             // The special console opens once all 64 collectibles are obtained.
-            if (!mLevel[64].mUnlocked && ProgressionManager.Instance.GetTotalNumCollectibleObtained() == 64)
+            if (!mLevel[64].mUnlocked && ProgressionManager.Instance.GetTotalNumCollectibleObtained() == Constants.TOTAL_SPECIAL_COLLECTIBLES)
             {
                 mLevel[64].mUnlocked = true;
                 unlockedMachineNumber = 8;

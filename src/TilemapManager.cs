@@ -246,14 +246,14 @@ namespace LifeOfPixel
 			
 			XDocument xmlDoc = XDocument.Parse(xmlDataString);
 			
-			foreach (XElement x in xmlDoc.Elements("map"))
+			foreach (XElement map in xmlDoc.Elements("map"))
 			{
 				// The grid tile size must be set before any layer is built, since DataIndexToPoint
 				// scales entity positions by it.
-				WorldLayer.Instance.mGridTileSize = new Vector2i(int.Parse(x.Attribute("tilewidth").Value), int.Parse(x.Attribute("tileheight").Value));
+				WorldLayer.Instance.mGridTileSize = new Vector2i(int.Parse(map.Attribute("tilewidth").Value), int.Parse(map.Attribute("tileheight").Value));
 
 				// Load tile sets
-				foreach (XElement ts in x.Elements("tileset"))
+				foreach (XElement ts in map.Elements("tileset"))
 				{					
 					XElement tsElem = ts;
 					bool collision = true;
@@ -284,7 +284,7 @@ namespace LifeOfPixel
 
 					// Missing attributes fall back to an empty string or zero rather than
 					// throwing.
-					TileSet tset = new TileSet(nam != null ? nam.Value : "", src != null ? rootPath + src.Value : "", firstGid != null ? (uint)uint.Parse(firstGid.Value) : 0,
+					TileSet tset = new TileSet(nam != null ? nam.Value : "", src != null ? rootPath + src.Value : "", firstGid != null ? uint.Parse(firstGid.Value) : 0,
 						width != null ? int.Parse(width.Value) : 0, height != null ? int.Parse(height.Value) : 0,
 						tilewidth != null ? int.Parse(tilewidth.Value) : 0, tileheight != null ? int.Parse(tileheight.Value) : 0);
 					
@@ -301,7 +301,7 @@ namespace LifeOfPixel
 						
 						// The tile id is local to its tile set; EntitiesLayer gets the same index
 						// by subtracting mFirstGID.
-						uint Gid = uint.Parse(tile.Attribute("id").Value);
+						uint tileId = uint.Parse(tile.Attribute("id").Value);
 													
 						foreach (XElement p in tile.Elements("properties"))
 						{
@@ -359,7 +359,7 @@ namespace LifeOfPixel
 						
 						// A tile with no properties still gets an entry with defaults (one frame,
 						// zero speeds).
-						tset.mDataPropertyList.Add(new TileSet.DataProperties(Gid, new Vector2(moveX, moveY), moveSpeed, animSpeed, 
+						tset.mDataPropertyList.Add(new TileSet.DataProperties(tileId, new Vector2(moveX, moveY), moveSpeed, animSpeed, 
 							numFrames, destructible, slideSpeed, gravity));																
 					}
 				
@@ -369,13 +369,13 @@ namespace LifeOfPixel
 				}
 
 			
-				foreach (XElement layers in x.Elements("layer"))
+				foreach (XElement layer in map.Elements("layer"))
 				{
-					XElement data = layers.Element("data");
+					XElement data = layer.Element("data");
 					float parallaxSpeed = 0.0f;
 					Vector2 parallaxOrigin = new Vector2(0,0);						
 					
-					foreach (XElement p in layers.Elements("properties"))
+					foreach (XElement p in layer.Elements("properties"))
 					{
 						foreach (XElement prop in p.Elements("property"))
 						{
@@ -420,17 +420,17 @@ namespace LifeOfPixel
 					
 					// Only layers named World, Entities or Background are used; others are read
 					// and then ignored. Several Background layers stack in order.
-					if(String.Compare(layers.Attribute("name").Value, "World", true) == 0)
+					if(String.Compare(layer.Attribute("name").Value, "World", true) == 0)
 					{
-						WorldLayer.Instance.mCollisionLayer = new WorldLayer.CollisionLayer(int.Parse(layers.Attribute("width").Value), int.Parse(layers.Attribute("height").Value), data.Value);
+						WorldLayer.Instance.mCollisionLayer = new WorldLayer.CollisionLayer(int.Parse(layer.Attribute("width").Value), int.Parse(layer.Attribute("height").Value), data.Value);
 					}
-					else if(String.Compare(layers.Attribute("name").Value, "Entities", true) == 0)
+					else if(String.Compare(layer.Attribute("name").Value, "Entities", true) == 0)
 					{
-						mEntitiesLayer = new EntitiesLayer(int.Parse(layers.Attribute("width").Value), int.Parse(layers.Attribute("height").Value), data.Value);
+						mEntitiesLayer = new EntitiesLayer(int.Parse(layer.Attribute("width").Value), int.Parse(layer.Attribute("height").Value), data.Value);
 					}
-					else if(String.Compare(layers.Attribute("name").Value, "Background", true) == 0)
+					else if(String.Compare(layer.Attribute("name").Value, "Background", true) == 0)
 					{						
-						BackgroundLayer.Instance.AddNewLayer(int.Parse(layers.Attribute("width").Value), int.Parse(layers.Attribute("height").Value), parallaxSpeed, parallaxOrigin, data.Value);
+						BackgroundLayer.Instance.AddNewLayer(int.Parse(layer.Attribute("width").Value), int.Parse(layer.Attribute("height").Value), parallaxSpeed, parallaxOrigin, data.Value);
 					}
 				}
 			}

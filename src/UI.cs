@@ -172,15 +172,15 @@ namespace LifeOfPixel
 			// end of the transition are reported apart, so the swap can fall mid-transition.
 			if(mCurrentTransition != null)
 			{
-				bool outCallback;
-				bool updateResult = mCurrentTransition.UpdateTransition(dt, out outCallback);
+				bool changeScreen;
+				bool transitionDone = mCurrentTransition.UpdateTransition(dt, out changeScreen);
 				
-				if(outCallback == true)
+				if(changeScreen == true)
 				{
 					mCurrentTransition.ChangeScreen();
 				}
 				
-				if(updateResult == true)
+				if(transitionDone == true)
 				{
 					mCurrentTransition = null;
 				}
